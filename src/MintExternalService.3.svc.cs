@@ -13,11 +13,8 @@ using System.ServiceModel.Web;
 using System.Security.Principal;
 using System.Web;
 using MySql.Data.MySqlClient;
-using Mint.App.Common;
-using Mint.App.Common.ActionService;
 using System.Security.Cryptography;
 using System.Security;
-using Mint.App.Common.Provisional;
 
 namespace MintES
 {

@@ -68,13 +68,10 @@ namespace MintES
                     " AND f.bid = 103139 AND " + xFilter + " AND navDate <= Tdate),0)- " +
                     " ifnull((select sum(ifnull(amount, 0)) from divPayout p JOIN folios f ON p.folioid = f.folioid join clients c on f.appid = c.appid join reportingHierarchies rh ON rh.level100 = c.uid JOIN clients fh ON rh.level98 = fh.uid AND fh.appid" +
                     " AND f.bid = 103139 AND " + xFilter + " AND navDate <= Tdate),0) as NetAmt, " +
-                    " (SELECT ifnull(sum(round(folioTxns.balanceUnits * navHistory.nav, 0)), 2) as CuuVal FROM(SELECT folioid, sum(units) balanceUnits FROM(SELECT units, f.folioid" +
-                    " FROM purchaseTxns AS p JOIN folios f ON p.folioid = f.folioid join clients c on f.appid = c.appid join reportingHierarchies rh ON rh.level100 = c.uid " +
-                    "  JOIN clients fh ON rh.level98 = fh.uid AND fh.appid AND f.bid = 103139 AND " + xFilter + " and navDate <= Tdate"+
-                    " UNION ALL SELECT - 1 * units, f.folioid FROM sellTxns AS s JOIN folios f ON s.folioid = f.folioid join clients c on f.appid = c.appid join reportingHierarchies rh ON rh.level100 = c.uid " +
-                    " JOIN clients fh ON rh.level98 = fh.uid AND fh.appid AND f.bid = 103139 AND " + xFilter+ " and navDate <= Tdate" +
-                    " ) txns GROUP BY folioid HAVING balanceUnits > 0)  folioTxns JOIN folios ON folioTxns.folioid = folios.folioid " +
-                    " JOIN navHistory ON folios.schid = navHistory.schid Where navHistory.navDate = Tdate ) as CurrVal " +
+                    " (SELECT ifnull(sum(round(greatest((SELECT ifnull(sum(units), 0) FROM purchaseTxns p WHERE p.folioid = f.folioid and navDate <= Tdate)" +
+                    " - (SELECT ifnull(sum(units), 0) FROM sellTxns s WHERE s.folioid = f.folioid and navDate <= Tdate), 0) * navHistory.nav, 0)), 2) as CuuVal" +
+                    " FROM folios f join clients c on f.appid = c.appid join reportingHierarchies rh ON rh.level100 = c.uid JOIN clients fh ON rh.level98 = fh.uid AND fh.appid" +
+                    " AND f.bid = 103139 AND " + xFilter + " JOIN navHistory ON f.schid = navHistory.schid Where navHistory.navDate = Tdate ) as CurrVal " +
 
                     " FROM( " +
                     " SELECT ADDDATE('" + FirstDate + "', INTERVAL(nbr - 1) * DATEDIFF('" + ToDate + "', '" + FirstDate + "') / 50 DAY) as Tdate " +

@@ -411,7 +411,7 @@ namespace MintES
             xStr = "select name, sum(Amount) as AUM,0.00 as share FROM(select funds.name, (balanceUnits * nav) as Amount  from folios JOIN clients c" +
                 " On folios.appid = c.appid join reportingHierarchies rh ON rh.level100 = c.uid   JOIN clients fh ON rh.level98 = fh.uid AND fh.appid JOIN schemes on schemes.schid = folios.schid" +
                 " JOIN funds ON schemes.fundid = funds.fundid JOIN navLast ON folios.schid = navLast.schid WHERE folios.bid = 103139 AND " + strAppid + ")x " +
-                " GROUP BY funds.name order by 2 desc limit 10";
+                " GROUP BY name order by 2 desc limit 10";
 
             MySqlCommand sqlCommand = new MySqlCommand(xStr, mintCon);
             sqlCommand.Parameters.AddWithValue("@appid", xAppid);
