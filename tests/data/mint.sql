@@ -108,13 +108,19 @@ INSERT INTO sipTxns (folioid, txnType, amount, regDate, startDate, endDate, ceas
   (5, 'SIP', 5000, CURDATE() - INTERVAL 111 DAY, CURDATE() - INTERVAL 101 DAY, CURDATE() + INTERVAL 5 YEAR, NULL, NULL),
   (4, 'SIP', 2000, CURDATE() - INTERVAL 900 DAY, CURDATE() - INTERVAL 900 DAY, CURDATE() - INTERVAL 400 DAY, NULL, NULL);
 
--- Goals (goal slide; icons in src/resources/Images/GoalIcon/). requirementDate is 3640 / 5460
--- days after yesterday, i.e. exactly 10 / 15 years of 364 days for the projection.
+-- Goals (goal slide; icons in src/resources/Images/GoalIcon/). requirementDate is 3640 / 5460 /
+-- 364 days after yesterday, i.e. exactly 10 / 15 / 1 years of 364 days for the projection.
 -- Goal 1 (Jamie): 50 % of folio 1 + folio 4 = 5000 + 10000 = 15000 now, SIP 5000.
 -- Goal 2 (Riley): folios 5 and 6 (21000) + insurance 50000 + 50 % of a flat at its latest
 -- price 300000 = 221000 now, SIP 5000.
+-- Goal 3 (Riley, over-funded, for the card's caps; its category borrows the retirement icon,
+-- the only other one in GoalIcon/): 10 % of the flat = 30000 now against a target of 25000,
+-- no SIP: completion 120 % and projection 30000 x 1.08 = 32400 (129.6 %) both show as
+-- 100.00 %, the shortfall 25000 - 32400 = -7400 as 0.00 %.
+-- Header totals with it: current 15000 + 221000 + 30000 = 266000.
 INSERT INTO goalCategories (categoryid, name, imagePath) VALUES
-  (1, 'Child Education', 'education.png'), (2, 'Retirement', 'retirement.png');
+  (1, 'Child Education', 'education.png'), (2, 'Retirement', 'retirement.png'),
+  (3, 'Home Improvement', 'retirement.png');
 INSERT INTO investmentGoals (goalid, appid, categoryid, name, annualExpense, amountReqTodayVal,
   amountReqFutureVal, startDate, requirementDate, expectedReturn, inflationRate, lifeExpectancy,
   startAge, retirementAge, monthlyExpenses, monthlyExpensesFuture, currentSavings,
@@ -122,10 +128,13 @@ INSERT INTO investmentGoals (goalid, appid, categoryid, name, annualExpense, amo
   (1, 5002, 1, 'College Fund', NULL, 1000000, 2000000, CURDATE() - INTERVAL 1 YEAR,
    CURDATE() + INTERVAL 3639 DAY, 12, 6, NULL, 44, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
   (2, 5003, 2, 'Retire at 55', 600000, 6000000, 10000000, CURDATE() - INTERVAL 1 YEAR,
-   CURDATE() + INTERVAL 5459 DAY, 10, 6, 85, 39, 55, 50000, 120000, 200000, 5000, 10, 7);
+   CURDATE() + INTERVAL 5459 DAY, 10, 6, 85, 39, 55, 50000, 120000, 200000, 5000, 10, 7),
+  (3, 5003, 3, 'Flat Repairs', NULL, 20000, 25000, CURDATE() - INTERVAL 1 YEAR,
+   CURDATE() + INTERVAL 363 DAY, 8, 6, NULL, 39, NULL, NULL, NULL, NULL, NULL, NULL, NULL);
 INSERT INTO goalsFolios (goalid, assetType, id, folioAllocation) VALUES
   (1, 'M', 1, 50), (1, 'M', 4, 100),
-  (2, 'M', 5, 100), (2, 'M', 6, 100), (2, 'I', 1, 100), (2, 'A', 1, 50);
+  (2, 'M', 5, 100), (2, 'M', 6, 100), (2, 'I', 1, 100), (2, 'A', 1, 50),
+  (3, 'A', 1, 10);
 INSERT INTO insurance (id, currentValue) VALUES (1, 50000);
 INSERT INTO assetHead (assetid) VALUES (1);
 INSERT INTO assetPrice (assetid, priceDate, price) VALUES

@@ -1,0 +1,127 @@
+// The deck through HTTP POST to the IIS stand-in (test.sh serves src/ on :8081; MINTES_URL overrides).
+// Figures from tests/data/mint.sql; yesterday's NAVs: 101: 20, 102: 50, 103: 20, 104: 110.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Text.RegularExpressions;
+using DocumentFormat.OpenXml.Packaging;
+using Xunit;
+using A = DocumentFormat.OpenXml.Drawing;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace MintES.Tests
+{
+    public class DeckTests
+    {
+        static readonly string Base = Environment.GetEnvironmentVariable("MINTES_URL") ?? "http://127.0.0.1:8081/";
+        static readonly Lazy<(string Status, string Msg)> Group = new Lazy<(string, string)>(() => Post("103139", "5001", "F", "YOUR_SECRET_KEY"));
+
+        static (string Status, string Msg) Post(string bid, string appid, string category, string key)
+        {
+            string json = "{\"Bid\":\"" + bid + "\",\"appid\":\"" + appid + "\",\"appCategory\":\"" + category + "\",\"secretKey\":\"" + key + "\"}";
+            using (var http = new HttpClient { Timeout = TimeSpan.FromMinutes(3) })
+            {
+                var response = http.PostAsync(Base + "MintExternalService.svc/MintES", new StringContent(json, Encoding.UTF8, "application/json")).Result;
+                var m = Regex.Match(response.Content.ReadAsStringAsync().Result, "^\\{\"Status\":\"(.*)\",\"ServiceMSG\":\"(.*)\"\\}$");
+                Assert.True(m.Success, "unexpected answer");
+                return (m.Groups[1].Value, m.Groups[2].Value);
+            }
+        }
+
+        // The texts of each slide, in presentation order.
+        static List<List<string>> Slides(string path)
+        {
+            using (var doc = PresentationDocument.Open(path, false))
+            {
+                var part = doc.PresentationPart;
+                return part.Presentation.SlideIdList.Elements<DocumentFormat.OpenXml.Presentation.SlideId>()
+                    .Select(id => ((SlidePart)part.GetPartById(id.RelationshipId)).Slide.Descendants<A.Text>().Select(t => t.Text).ToList())
+                    .ToList();
+            }
+        }
+
+        static List<List<string>> Deck((string Status, string Msg) answer)
+        {
+            Assert.Equal("True", answer.Status);
+            Assert.True(File.Exists(answer.Msg), answer.Msg);
+            return Slides(answer.Msg);
+        }
+
+        // The goal card's three percentage labels that follow the goal's name.
+        static string[] Card(List<string> slide, string goal)
+        {
+            int i = slide.IndexOf(goal);
+            Assert.True(i >= 0, goal);
+            return slide.Skip(i).Where(t => Regex.IsMatch(t, "^(Completed|Projected|Shortfall) \\(")).Take(3).ToArray();
+        }
+
+        [Fact]
+        public void GroupDeckShowsTheSampleFigures()
+        {
+            var deck = Deck(Group.Value);
+            Assert.EndsWith("pptFiles/103139_5001.pptx", Group.Value.Msg.Replace('\\', '/'));
+            Assert.Equal(22, deck.Count);
+            var cagr = deck[7];
+            Assert.StartsWith("Portfolio As On ", cagr[0]);
+            // Open lots at cost: lot 1's 500 unredeemed units x 10 = 5000, 16000, 1818, 10500, 1100,
+            // four SIPs of 5000, 10400 = 64818; at yesterday's NAV: 500x20 + 1100x20 + 110x110 +
+            // 200x50 + 200x50 + 100x110 = 75100; gain 75100 - 64818 = 10282.
+            Assert.Contains("(₹)64,818", cagr);
+            Assert.Contains("(₹)75,100", cagr);
+            Assert.Contains("(₹)10,282", cagr);
+            // Schemes 101 and 102 are marked G in backoffice.sql; 101's open lot: 500 x 10 / 500 x 20.
+            var green = deck.Single(s => s[0] == "Category – Green Schemes");
+            Assert.Contains("Alpha Bluechip Fund - Growth", green);
+            Assert.Equal("5,000", green[green.IndexOf("Alpha Bluechip Fund - Growth") + 1]);
+            // College Fund: 50 % of folio 1 (500 x 20) + folio 4 (200 x 50) = 15000 of 2000000 = 0.75 %.
+            var goals = deck.Single(s => s[0] == "Goal Summary");
+            Assert.Contains("₹15,000", goals);
+            Assert.Equal("Completed (0.75%)", Card(goals, "College Fund")[0]);
+        }
+
+        [Fact]
+        public void GoalCardCapsPercentagesOfAnOverFundedGoal()
+        {
+            // Flat Repairs: 10 % of the flat at 300000 = 30000 against 25000 (120 %); projected
+            // 30000 x 1.08 = 32400 (129.6 %); shortfall 25000 - 32400 < 0, so clamped to 0.
+            var goals = Deck(Group.Value).Single(s => s[0] == "Goal Summary");
+            Assert.Equal(new[] { "Completed (100.00%)", "Projected (100.00%)", "Shortfall (0.00%)" }, Card(goals, "Flat Repairs"));
+        }
+
+        [Fact]
+        public void CategoryAGivesTheApplicantsOwnFigures()
+        {
+            var answer = Post("103139", "5002", "A", "YOUR_SECRET_KEY");
+            Assert.EndsWith("103139_5002.pptx", answer.Msg);
+            var cagr = Deck(answer)[7];
+            // Jamie's lots only (folios 1-4): 5000 + 16000 + 1818 + 10500 + 1100 + 5000 + 5000 = 44418
+            // at cost, 10000 + 22000 + 12100 + 10000 = 54100 now; the group's 64818 / 75100 add Riley's
+            // 5000 + 5000 + 10400 / 10000 + 11000.
+            Assert.Contains("(₹)44,418", cagr);
+            Assert.Contains("(₹)54,100", cagr);
+            Assert.DoesNotContain("(₹)75,100", cagr);
+        }
+
+        [Fact]
+        public void WrongKeyIsRefused()
+        {
+            Assert.Equal(("False", "Invalid Secret Key"), Post("103139", "5001", "F", "WRONG_KEY"));
+        }
+
+        [Fact]
+        public void TraversalInBidIsRefusedAndWritesNothing()
+        {
+            var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            while (!Directory.Exists(Path.Combine(dir.FullName, "src", "pptFiles")))
+                dir = dir.Parent;
+            // pptFiles/ + "../" + "_5001.pptx" would land in src/.
+            string escaped = Path.Combine(dir.FullName, "src", "_5001.pptx");
+            Assert.Equal(("False", "Invalid file name."), Post("../", "5001", "F", "YOUR_SECRET_KEY"));
+            Assert.False(File.Exists(escaped), escaped);
+        }
+    }
+}
