@@ -1,6 +1,6 @@
-// Stands in for SQL Server: one client connection. PRELOGIN, LOGIN7, SQL batches, RPC calls of
-// sp_executesql and attention; every statement goes, translated, to a MariaDB connection opened
-// with the login's database, user and password.
+// Stands in for SQL Server: one client connection. PRELOGIN, LOGIN7, SQL batches and RPC calls of
+// sp_executesql; every statement goes, translated, to a MariaDB connection opened with the
+// login's database, user and password.
 using System;
 using System.Collections.Generic;
 using System.Net.Sockets;
@@ -13,24 +13,14 @@ namespace SqlServerStandIn
     {
         private readonly TcpClient client;
         private readonly int id;
-        private readonly string mariaHost;
-        private readonly int mariaPort;
         private TdsChannel channel;
         private MySqlConnection maria;
-        private string database = "";
-        private uint tdsVersion; // as the LOGIN7 field reads little-endian, e.g. 0x74000004
-        private bool resetRequested;
 
-        public TdsSession(TcpClient client, int id, string mariaHost, int mariaPort)
+        public TdsSession(TcpClient client, int id)
         {
             this.client = client;
             this.id = id;
-            this.mariaHost = mariaHost;
-            this.mariaPort = mariaPort;
         }
-
-        /// <summary>TDS 7.2 and later prefix requests with ALL_HEADERS and widen some fields.</summary>
-        private bool Tds72 { get { return (tdsVersion >> 24) >= 0x72; } }
 
         public void Run()
         {
@@ -58,40 +48,18 @@ namespace SqlServerStandIn
 
         private void Handle(TdsMessage message)
         {
-            // A pooled connection handed out again flags its next request "reset connection".
-            // There is no session state worth resetting here; acknowledge it as SQL Server does.
-            if ((message.Status & (TdsMessage.StatusResetConnection | TdsMessage.StatusResetConnectionSkipTran)) != 0)
-                resetRequested = true;
             switch (message.Type)
             {
                 case PacketType.PreLogin: PreLogin(); break;
                 case PacketType.Login7: Login(message.Data); break;
                 case PacketType.SqlBatch: SqlBatch(message.Data); break;
                 case PacketType.Rpc: Rpc(message.Data); break;
-                case PacketType.Attention:
-                    if (Program.Trace) Program.Log("connection " + id + ": attention acknowledged");
-                    // Requests run to completion before the next one is read, so there is nothing
-                    // left to cancel: acknowledge.
-                    var ack = new TdsWriter();
-                    Tokens.Done(ack, Tokens.DoneAttention, 0, Tds72, Tokens.TokDone);
-                    Reply(ack);
-                    break;
-                default:
-                    var w = new TdsWriter();
-                    Tokens.Error(w, 50000, "The SQL Server stand-in does not handle TDS packet type 0x" + message.Type.ToString("X2") + ".", Tds72);
-                    Tokens.Done(w, Tokens.DoneError, 0, Tds72, Tokens.TokDone);
-                    Reply(w);
-                    break;
+                default: throw new NotSupportedException("TDS packet type 0x" + message.Type.ToString("X2") + " is not handled by the SQL Server stand-in");
             }
         }
 
-        /// <summary>Sends a response, led by the reset acknowledgement (ENVCHANGE 18) when one is due.</summary>
-        private void Reply(TdsWriter tokens)
+        private void Reply(TdsWriter w)
         {
-            var w = new TdsWriter();
-            if (resetRequested && Tds72) w.LengthPrefixedToken(0xE3, t => { t.Byte(18); t.Byte(0); t.Byte(0); });
-            resetRequested = false;
-            w.Bytes(tokens.ToArray());
             channel.Write(PacketType.TabularResult, w.ToArray());
         }
 
@@ -126,8 +94,8 @@ namespace SqlServerStandIn
         {
             var r = new TdsReader(data);
             r.Skip(4);
-            tdsVersion = r.UInt();
-            int packetSize = r.Int();
+            uint tdsVersion = r.UInt(); // read little-endian, e.g. 0x74000004
+            channel.PacketSize = r.Int();
             Func<int, string> field = at =>
             {
                 var f = new TdsReader(data, at);
@@ -136,37 +104,24 @@ namespace SqlServerStandIn
             };
             string user = field(40);
             string password = DecodePassword(field(44));
-            database = field(68);
+            string database = field(68);
 
-            if (packetSize >= 512 && packetSize <= 32767) channel.PacketSize = packetSize;
+            var cs = new MySqlConnectionStringBuilder
+            {
+                Server = "127.0.0.1",
+                Port = 3306,
+                Database = database,
+                UserID = user,
+                Password = password,
+                SslMode = MySqlSslMode.Disabled,
+                ConvertZeroDateTime = true,
+                DefaultCommandTimeout = 0,
+                Pooling = false,
+            };
+            maria = new MySqlConnection(cs.ConnectionString);
+            maria.Open();
 
             var w = new TdsWriter();
-            try
-            {
-                var cs = new MySqlConnectionStringBuilder
-                {
-                    Server = mariaHost,
-                    Port = (uint)mariaPort,
-                    Database = database,
-                    UserID = user,
-                    Password = password,
-                    SslMode = MySqlSslMode.Disabled,
-                    ConvertZeroDateTime = true,
-                    DefaultCommandTimeout = 0,
-                    Pooling = false,
-                };
-                maria = new MySqlConnection(cs.ConnectionString);
-                maria.Open();
-            }
-            catch (Exception e)
-            {
-                Program.Log("connection " + id + ": login of '" + user + "' to '" + database + "' failed: " + e.Message);
-                Tokens.Error(w, 18456, "Login failed for user '" + user + "'. " + e.Message, Tds72, 14);
-                Tokens.Done(w, Tokens.DoneError, 0, Tds72, Tokens.TokDone);
-                Reply(w);
-                return;
-            }
-
             Tokens.EnvChange(w, 1, database, "master");
             Tokens.EnvChangeCollation(w);
             Tokens.EnvChange(w, 4, channel.PacketSize.ToString(), "4096");
@@ -179,7 +134,7 @@ namespace SqlServerStandIn
                 t.BVarchar("Microsoft SQL Server");
                 t.Byte(15); t.Byte(0); t.Byte(0x07); t.Byte(0xD0);
             });
-            Tokens.Done(w, 0, 0, Tds72, Tokens.TokDone);
+            Tokens.Done(w, 0, 0, Tokens.TokDone);
             Reply(w);
             if (Program.Trace) Program.Log("connection " + id + ": login '" + user + "' db '" + database + "' TDS 0x" + tdsVersion.ToString("X8"));
         }
@@ -198,11 +153,10 @@ namespace SqlServerStandIn
 
         // ---- Requests ---------------------------------------------------------------------
 
-        private void SkipAllHeaders(TdsReader r)
+        /// <summary>Skips ALL_HEADERS, which leads every request body.</summary>
+        private static void SkipAllHeaders(TdsReader r)
         {
-            if (!Tds72) return;
-            int total = r.Int();
-            r.Skip(total - 4);
+            r.Skip(r.Int() - 4);
         }
 
         private void SqlBatch(byte[] data)
@@ -210,72 +164,34 @@ namespace SqlServerStandIn
             var r = new TdsReader(data);
             SkipAllHeaders(r);
             string text = Encoding.Unicode.GetString(data, r.Position, data.Length - r.Position);
-            Execute(text, new Dictionary<string, object>(), false);
+            Execute(text, new Dictionary<string, string>(), false);
         }
 
+        /// <summary>sp_executesql, the one procedure the service calls: the statement, the parameter
+        /// declarations, then the parameters by name.</summary>
         private void Rpc(byte[] data)
         {
             var r = new TdsReader(data);
             SkipAllHeaders(r);
-            ushort nameLength = r.UShort();
-            string procedure;
-            if (nameLength == 0xFFFF)
-            {
-                ushort procId = r.UShort();
-                procedure = procId == 10 ? "sp_executesql" : "#" + procId;
-            }
-            else procedure = r.Unicode(nameLength);
-            r.Skip(2); // option flags
+            r.Skip(2 + 2); // 0xFFFF, then the procedure's number: 10, sp_executesql
+            r.Skip(2);     // option flags
 
-            var positional = new List<object>();
-            var named = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+            var values = new List<KeyValuePair<string, string>>();
             while (!r.AtEnd)
             {
-                byte next = data[r.Position];
-                if (next == 0x80 || next == 0xFF || next == 0xFE) break; // another RPC follows: not used here
                 string name = r.BVarchar();
                 r.Skip(1); // status flags
-                object value;
-                try { value = RpcValues.Read(r, Tds72); }
-                catch (NotSupportedException e)
-                {
-                    var w = new TdsWriter();
-                    Tokens.Error(w, 8016, e.Message, Tds72);
-                    Tokens.Done(w, Tokens.DoneError, 0, Tds72, Tokens.TokDoneProc);
-                    Reply(w);
-                    return;
-                }
-                if (name.Length == 0) positional.Add(value);
-                else named[name] = value;
+                values.Add(new KeyValuePair<string, string>(name, RpcValues.Read(r)));
             }
-
-            if (procedure.Equals("sp_reset_connection", StringComparison.OrdinalIgnoreCase))
-            {
-                var w = new TdsWriter();
-                Tokens.Done(w, 0, 0, Tds72, Tokens.TokDoneProc);
-                Reply(w);
-                return;
-            }
-            if (!procedure.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase))
-            {
-                var w = new TdsWriter();
-                Tokens.Error(w, 2812, "Could not find stored procedure '" + procedure + "' (the SQL Server stand-in runs only sp_executesql).", Tds72);
-                Tokens.Done(w, Tokens.DoneError, 0, Tds72, Tokens.TokDoneProc);
-                Reply(w);
-                return;
-            }
-
-            object stmt = named.ContainsKey("@stmt") ? named["@stmt"] : positional.Count > 0 ? positional[0] : null;
-            named.Remove("@stmt");
-            named.Remove("@params");
-            Execute(Convert.ToString(stmt), named, true);
+            var parameters = new Dictionary<string, string>();
+            for (int i = 2; i < values.Count; i++) parameters[values[i].Key] = values[i].Value;
+            Execute(values[0].Value, parameters, true);
         }
 
-        /// <summary>Runs one statement text on MariaDB and writes the results as TDS tokens.</summary>
-        private void Execute(string tsql, IDictionary<string, object> parameters, bool inProc)
+        /// <summary>Runs one statement text on MariaDB and writes its result as TDS tokens.</summary>
+        private void Execute(string tsql, IDictionary<string, string> parameters, bool inProc)
         {
             var w = new TdsWriter();
-            byte midToken = inProc ? Tokens.TokDoneInProc : Tokens.TokDone;
             byte lastToken = inProc ? Tokens.TokDoneProc : Tokens.TokDone;
             try
             {
@@ -283,47 +199,18 @@ namespace SqlServerStandIn
                 if (Program.Trace) Program.Log("connection " + id + ": " + sql);
                 using (var cmd = new MySqlCommand(sql, maria))
                 {
-                    cmd.CommandTimeout = 0;
-                    foreach (var p in parameters)
-                    {
-                        string name = p.Key.StartsWith("@") ? p.Key : "@" + p.Key;
-                        cmd.Parameters.AddWithValue(name, p.Value ?? DBNull.Value);
-                    }
-                    // Whole results are read before anything is sent, so a MariaDB error met
+                    foreach (var p in parameters) cmd.Parameters.AddWithValue(p.Key, p.Value);
+                    // The whole result is read before anything is sent, so a MariaDB error met
                     // half-way still reaches the client as one clean ERROR.
-                    var results = new List<ResultSet>();
-                    int affected;
-                    // TDS is half-duplex: anything the client sends while a statement runs is an
-                    // attention (cancel or timeout). Then the statement is killed in MariaDB; the
-                    // attention itself is read and acknowledged after this reply.
-                    int cancelled = 0;
-                    using (new System.Threading.Timer(_ =>
-                    {
-                        if (client.Available > 0 && System.Threading.Interlocked.Exchange(ref cancelled, 1) == 0)
-                            try { if (Program.Trace) Program.Log("connection " + id + ": attention: cancelling the statement"); cmd.Cancel(); } catch (Exception ce) { Program.Log("connection " + id + ": cancel failed: " + ce.Message); }
-                    }, null, 100, 100))
-                    using (var reader = cmd.ExecuteReader())
-                    {
-                        do
-                        {
-                            if (reader.FieldCount > 0) results.Add(ResultSet.Read(reader));
-                        } while (reader.NextResult());
-                        affected = reader.RecordsAffected;
-                    }
-                    foreach (var rs in results)
-                    {
-                        rs.Write(w, Tds72);
-                        Tokens.Done(w, (ushort)(Tokens.DoneMore | Tokens.DoneCount), rs.Rows.Count, Tds72, midToken);
-                    }
+                    ResultSet rs;
+                    using (var reader = cmd.ExecuteReader()) rs = ResultSet.Read(reader);
+                    rs.Write(w);
+                    Tokens.Done(w, (ushort)(Tokens.DoneMore | Tokens.DoneCount), rs.Rows.Count, inProc ? Tokens.TokDoneInProc : Tokens.TokDone);
                     if (inProc)
                     {
                         w.Byte(0x79); w.Int(0); // RETURNSTATUS 0
-                        Tokens.Done(w, 0, 0, Tds72, lastToken);
                     }
-                    else if (results.Count == 0)
-                        Tokens.Done(w, affected >= 0 ? Tokens.DoneCount : (ushort)0, Math.Max(affected, 0), Tds72, lastToken);
-                    else
-                        Tokens.Done(w, 0, 0, Tds72, lastToken);
+                    Tokens.Done(w, 0, 0, lastToken);
                 }
             }
             catch (Exception e)
@@ -332,8 +219,8 @@ namespace SqlServerStandIn
                 int number = my != null && my.Number > 0 ? my.Number : 50000;
                 if (Program.Trace || my == null) Program.Log("connection " + id + ": error " + number + ": " + e.Message);
                 w = new TdsWriter();
-                Tokens.Error(w, number, e.Message, Tds72);
-                Tokens.Done(w, Tokens.DoneError, 0, Tds72, lastToken);
+                Tokens.Error(w, number, e.Message);
+                Tokens.Done(w, Tokens.DoneError, 0, lastToken);
             }
             Reply(w);
         }

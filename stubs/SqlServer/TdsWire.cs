@@ -11,21 +11,17 @@ namespace SqlServerStandIn
         public const byte SqlBatch = 0x01;
         public const byte Rpc = 0x03;
         public const byte TabularResult = 0x04;
-        public const byte Attention = 0x06;
         public const byte Login7 = 0x10;
         public const byte PreLogin = 0x12;
     }
 
-    /// <summary>One request: the packets of a message joined, with the first packet's type and status.</summary>
+    /// <summary>One request: the packets of a message joined, with the first packet's type.</summary>
     internal sealed class TdsMessage
     {
         public byte Type;
-        public byte Status;
         public byte[] Data;
 
         public const byte StatusEndOfMessage = 0x01;
-        public const byte StatusResetConnection = 0x08;
-        public const byte StatusResetConnectionSkipTran = 0x10;
     }
 
     /// <summary>Reads and writes whole messages as TDS packets over a stream.</summary>
@@ -46,10 +42,9 @@ namespace SqlServerStandIn
             {
                 if (!ReadExactly(header, 8)) return null;
                 int length = (header[2] << 8) | header[3];
-                if (length < 8) throw new InvalidDataException("TDS packet length " + length);
                 var data = new byte[length - 8];
                 if (!ReadExactly(data, data.Length)) return null;
-                if (message == null) message = new TdsMessage { Type = header[0], Status = header[1] };
+                if (message == null) message = new TdsMessage { Type = header[0] };
                 body.Write(data, 0, data.Length);
                 if ((header[1] & TdsMessage.StatusEndOfMessage) != 0) break;
             }
@@ -72,7 +67,7 @@ namespace SqlServerStandIn
         /// <summary>Sends a message, split into packets of the negotiated size.</summary>
         public void Write(byte type, byte[] payload)
         {
-            int room = Math.Max(PacketSize, 512) - 8;
+            int room = PacketSize - 8;
             int offset = 0;
             byte packetId = 1;
             do
@@ -107,19 +102,9 @@ namespace SqlServerStandIn
         public ushort UShort() { var v = BitConverter.ToUInt16(data, Position); Position += 2; return v; }
         public int Int() { var v = BitConverter.ToInt32(data, Position); Position += 4; return v; }
         public uint UInt() { var v = BitConverter.ToUInt32(data, Position); Position += 4; return v; }
-        public long Long() { var v = BitConverter.ToInt64(data, Position); Position += 8; return v; }
-        public ulong ULong() { var v = BitConverter.ToUInt64(data, Position); Position += 8; return v; }
         public void Skip(int n) { Position += n; }
 
-        public byte[] Bytes(int n)
-        {
-            var v = new byte[n];
-            Buffer.BlockCopy(data, Position, v, 0, n);
-            Position += n;
-            return v;
-        }
-
-        public string Unicode(int chars) { return Encoding.Unicode.GetString(Bytes(chars * 2)); }
+        public string Unicode(int chars) { var v = Encoding.Unicode.GetString(data, Position, chars * 2); Position += chars * 2; return v; }
         public string BVarchar() { return Unicode(Byte()); }
     }
 
@@ -142,8 +127,6 @@ namespace SqlServerStandIn
         /// <summary>Length in characters as one byte, then UCS-2.</summary>
         public void BVarchar(string s)
         {
-            s = s ?? "";
-            if (s.Length > 255) s = s.Substring(0, 255);
             Byte((byte)s.Length);
             Bytes(Encoding.Unicode.GetBytes(s));
         }
@@ -151,8 +134,6 @@ namespace SqlServerStandIn
         /// <summary>Length in characters as two bytes, then UCS-2.</summary>
         public void UsVarchar(string s)
         {
-            s = s ?? "";
-            if (s.Length > 65535) s = s.Substring(0, 65535);
             UShort(s.Length);
             Bytes(Encoding.Unicode.GetBytes(s));
         }

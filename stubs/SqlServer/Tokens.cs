@@ -2,7 +2,6 @@
 // (COLMETADATA + ROW) built from MariaDB's result columns.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Numerics;
 using System.Text;
 using MySql.Data.MySqlClient;
@@ -12,30 +11,30 @@ namespace SqlServerStandIn
     internal static class Tokens
     {
         public const byte TokDone = 0xFD, TokDoneProc = 0xFE, TokDoneInProc = 0xFF;
-        public const ushort DoneMore = 0x01, DoneError = 0x02, DoneCount = 0x10, DoneAttention = 0x20;
+        public const ushort DoneMore = 0x01, DoneError = 0x02, DoneCount = 0x10;
 
         // Latin1_General_CI_AS: LCID 0x0409, case-insensitive, sort id 52.
         public static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
 
-        public static void Done(TdsWriter w, ushort status, long rowCount, bool tds72, byte token)
+        public static void Done(TdsWriter w, ushort status, long rowCount, byte token)
         {
             w.Byte(token);
             w.UShort(status);
             w.UShort(0xC1); // current command: SELECT
-            if (tds72) w.Long(rowCount); else w.Int((int)rowCount);
+            w.Long(rowCount);
         }
 
-        public static void Error(TdsWriter w, int number, string message, bool tds72, byte severity = 16)
+        public static void Error(TdsWriter w, int number, string message)
         {
             w.LengthPrefixedToken(0xAA, t =>
             {
                 t.Int(number);
-                t.Byte(1);        // state
-                t.Byte(severity); // class: 11-16 is a user error, raised as SqlException
+                t.Byte(1);  // state
+                t.Byte(16); // class: 11-16 is a user error, raised as SqlException
                 t.UsVarchar(message);
                 t.BVarchar("MariaDB");
                 t.BVarchar("");
-                if (tds72) t.Int(1); else t.UShort(1);
+                t.Int(1);   // line
             });
         }
 
@@ -53,14 +52,13 @@ namespace SqlServerStandIn
     /// <summary>One MariaDB result, read whole, and its TDS form.</summary>
     internal sealed class ResultSet
     {
-        private enum Kind { Int4, Int8, Bit, Decimal, Float, DateTime, String, Binary }
+        private enum Kind { Int4, Int8, Decimal, Float, DateTime, String }
 
         private sealed class Column
         {
             public string Name;
             public Kind Kind;
-            public byte Scale;    // decimals
-            public bool Long;     // strings over 4000 characters, binaries over 8000 bytes
+            public byte Scale; // decimals
         }
 
         private readonly List<Column> columns = new List<Column>();
@@ -78,11 +76,7 @@ namespace SqlServerStandIn
                 {
                     object v = reader.IsDBNull(i) ? null : reader.GetValue(i);
                     var c = rs.columns[i];
-                    if (v != null && c.Kind == Kind.String && !(v is string))
-                        v = Convert.ToString(v, CultureInfo.InvariantCulture);
                     if (v is decimal) c.Scale = Math.Max(c.Scale, (byte)((decimal.GetBits((decimal)v)[3] >> 16) & 0xFF));
-                    if (v is string && ((string)v).Length > 4000) c.Long = true;
-                    if (v is byte[] && ((byte[])v).Length > 8000) c.Long = true;
                     row[i] = v;
                 }
                 rs.Rows.Add(row);
@@ -94,40 +88,28 @@ namespace SqlServerStandIn
         {
             if (t == typeof(sbyte) || t == typeof(byte) || t == typeof(short) || t == typeof(ushort) || t == typeof(int)) return Kind.Int4;
             if (t == typeof(uint) || t == typeof(long) || t == typeof(ulong)) return Kind.Int8;
-            if (t == typeof(bool)) return Kind.Bit;
             if (t == typeof(decimal)) return Kind.Decimal;
             if (t == typeof(float) || t == typeof(double)) return Kind.Float;
             if (t == typeof(DateTime)) return Kind.DateTime;
-            if (t == typeof(byte[])) return Kind.Binary;
-            return Kind.String; // strings, and anything else (times, guids) as text
+            return Kind.String;
         }
 
-        public void Write(TdsWriter w, bool tds72)
+        public void Write(TdsWriter w)
         {
             w.Byte(0x81); // COLMETADATA
             w.UShort(columns.Count);
             foreach (var c in columns)
             {
-                if (tds72) w.Int(0); else w.UShort(0); // user type
-                w.UShort(0x0001 | 0x0008);             // nullable, read/write unknown
+                w.Int(0);                  // user type
+                w.UShort(0x0001 | 0x0008); // nullable, read/write unknown
                 switch (c.Kind)
                 {
                     case Kind.Int4: w.Byte(0x26); w.Byte(4); break;      // INTN
                     case Kind.Int8: w.Byte(0x26); w.Byte(8); break;
-                    case Kind.Bit: w.Byte(0x68); w.Byte(1); break;       // BITN
                     case Kind.Decimal: w.Byte(0x6A); w.Byte(17); w.Byte(38); w.Byte(c.Scale); break; // DECIMALN
                     case Kind.Float: w.Byte(0x6D); w.Byte(8); break;     // FLTN
                     case Kind.DateTime: w.Byte(0x6F); w.Byte(8); break;  // DATETIMN
-                    case Kind.String:
-                        if (!c.Long) { w.Byte(0xE7); w.UShort(8000); w.Bytes(Tokens.Collation); }           // NVARCHAR(4000)
-                        else if (tds72) { w.Byte(0xE7); w.UShort(0xFFFF); w.Bytes(Tokens.Collation); }      // NVARCHAR(MAX)
-                        else { w.Byte(0x63); w.Int(int.MaxValue); w.Bytes(Tokens.Collation); w.UsVarchar(""); } // NTEXT
-                        break;
-                    case Kind.Binary:
-                        if (!c.Long) { w.Byte(0xA5); w.UShort(8000); }         // VARBINARY(8000)
-                        else if (tds72) { w.Byte(0xA5); w.UShort(0xFFFF); }    // VARBINARY(MAX)
-                        else { w.Byte(0x22); w.Int(int.MaxValue); w.UsVarchar(""); } // IMAGE
-                        break;
+                    case Kind.String: w.Byte(0xE7); w.UShort(8000); w.Bytes(Tokens.Collation); break; // NVARCHAR(4000)
                 }
                 w.BVarchar(c.Name);
             }
@@ -135,11 +117,11 @@ namespace SqlServerStandIn
             foreach (var row in Rows)
             {
                 w.Byte(0xD1); // ROW
-                for (int i = 0; i < columns.Count; i++) WriteValue(w, columns[i], row[i], tds72);
+                for (int i = 0; i < columns.Count; i++) WriteValue(w, columns[i], row[i]);
             }
         }
 
-        private static void WriteValue(TdsWriter w, Column c, object v, bool tds72)
+        private static void WriteValue(TdsWriter w, Column c, object v)
         {
             switch (c.Kind)
             {
@@ -148,9 +130,6 @@ namespace SqlServerStandIn
                     break;
                 case Kind.Int8:
                     if (v == null) w.Byte(0); else { w.Byte(8); w.Long(Convert.ToInt64(v)); }
-                    break;
-                case Kind.Bit:
-                    if (v == null) w.Byte(0); else { w.Byte(1); w.Byte(Convert.ToBoolean(v) ? (byte)1 : (byte)0); }
                     break;
                 case Kind.Float:
                     if (v == null) w.Byte(0); else { w.Byte(8); w.Double(Convert.ToDouble(v)); }
@@ -164,10 +143,10 @@ namespace SqlServerStandIn
                     WriteDateTime(w, (DateTime)v);
                     break;
                 case Kind.String:
-                    WriteBytes(w, v == null ? null : Encoding.Unicode.GetBytes((string)v), c.Long, tds72);
-                    break;
-                case Kind.Binary:
-                    WriteBytes(w, (byte[])v, c.Long, tds72);
+                    if (v == null) { w.UShort(0xFFFF); break; }
+                    var b = Encoding.Unicode.GetBytes((string)v);
+                    w.UShort(b.Length);
+                    w.Bytes(b);
                     break;
             }
         }
@@ -197,29 +176,6 @@ namespace SqlServerStandIn
             w.Byte(8);
             w.Int(days);
             w.UInt((uint)ticks);
-        }
-
-        private static void WriteBytes(TdsWriter w, byte[] b, bool isLong, bool tds72)
-        {
-            if (!isLong)
-            {
-                if (b == null) w.UShort(0xFFFF); else { w.UShort(b.Length); w.Bytes(b); }
-            }
-            else if (tds72)
-            {
-                // PLP: total length, then chunks, then a zero-length terminator.
-                if (b == null) { w.Long(-1); return; }
-                w.Long(b.Length);
-                if (b.Length > 0) { w.Int(b.Length); w.Bytes(b); }
-                w.Int(0);
-            }
-            else
-            {
-                // TEXT/NTEXT/IMAGE: text pointer (16 bytes), timestamp (8), 4-byte length, data.
-                if (b == null) { w.Byte(0); return; }
-                w.Byte(16); w.Bytes(new byte[16]); w.Bytes(new byte[8]);
-                w.Int(b.Length); w.Bytes(b);
-            }
         }
     }
 }

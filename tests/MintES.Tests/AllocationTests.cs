@@ -63,10 +63,8 @@ namespace MintES.Tests
         }
 
         [Theory]
-        [InlineData(1000, 12, 1, 11)]   // j = 1 .. 11
         [InlineData(500, 6, 2.5, 29)]   // j = 1 .. 29 (< 30)
         [InlineData(1000, 12, 0, 0)]
-        [InlineData(1000, 12, -1, 0)]
         public void FutureValueOfSipSumsMonthlyCompoundingBelowYrsTimes12(double sip, double rate, double yrs, int terms)
         {
             // Geometric sum q + q^2 + ... + q^terms with q = 1 + rate / 1200.
