@@ -1,4 +1,4 @@
-// The deck through HTTP POST to the IIS stand-in (test.sh serves src/ on :8081; MINTES_URL overrides).
+// The deck through HTTP POST to the IIS stand-in (test.sh serves src/ on :8081).
 // Figures from tests/data/mint.sql; yesterday's NAVs: 101: 20, 102: 50, 103: 20, 104: 110.
 using System;
 using System.Collections.Generic;
@@ -17,7 +17,7 @@ namespace MintES.Tests
 {
     public class DeckTests
     {
-        static readonly string Base = Environment.GetEnvironmentVariable("MINTES_URL") ?? "http://127.0.0.1:8081/";
+        const string Base = "http://127.0.0.1:8081/";
         static readonly Lazy<(string Status, string Msg)> Group = new Lazy<(string, string)>(() => Post("103139", "5001", "F", "YOUR_SECRET_KEY"));
 
         static (string Status, string Msg) Post(string bid, string appid, string category, string key)
