@@ -83,7 +83,7 @@ namespace MintES
             "select t.fcode,t.scode,foliono,CurrAmt=case when n.nav=0 then dbo.fsfcost(@bid,t.fcode,t.scode,t.foliono) else sum(units)*n.nav end from   " +
             "(select fcode,scode,foliono,units=isnull(units,0) from Purchase   WITH (NOLOCK)   where  bid=@bid and cid in (select right(userid,8) from login WITH (NOLOCK)   where  (grp_lead=@grp or userid=@grp) ) " + schcode + " " +
             "union all    select  fcode,scode,foliono,units=isnull(units,0)*-1 from sell WITH (NOLOCK)   where  bid=@bid and cid in   (select right(userid,8) from login WITH (NOLOCK)   where  (grp_lead=@grp or userid=@grp)) " + schcode + " " +
-            ")t,  navexl n,schmst s WITH (NOLOCK)   where  s.fcode=t.fcode and s.scode=t.scode and s.exlcode=n.exlcode    group by t.fcode,t.scode,foliono,n.nav  having sum(units)>0 )x,schmst s where x.fcode=s.fcode and x.scode=s.scode   ) zz order by ord  ";
+            ")t, " + exlcodepath + " n,schmst s WITH (NOLOCK)   where  s.fcode=t.fcode and s.scode=t.scode and s.exlcode=n.exlcode    group by t.fcode,t.scode,foliono,n.nav  having sum(units)>0 )x,schmst s where x.fcode=s.fcode and x.scode=s.scode   ) zz order by ord  ";
 
 
 

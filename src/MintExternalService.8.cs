@@ -677,10 +677,10 @@ namespace MintES
         public double CalculateFVofSIP(double sipAmount, double ExpectedReturn, double YRS)
         {
             double Temp = 0;
-            // The loop runs from j = 1 while j < YRS*12, so a 1-year term sums 11 terms. For
-            // example, with 1000 a month at 12%, the monthly factor is 1.01 and the sum over
-            // j=1..11 is about 11.6825, which returns about 11682.5.
-            for (int j = 1; j < YRS * 12; j++)
+            // The loop runs from j = 1 to YRS*12, so a 1-year term sums 12 terms. For example,
+            // with 1000 a month at 12%, the monthly factor is 1.01 and the sum over j=1..12 is
+            // about 12.8093, which returns about 12809.3.
+            for (int j = 1; j <= YRS * 12; j++)
             {
                 // Each term compounds one instalment for j months at the monthly rate.
                 Temp = Temp + Math.Pow(1 + ExpectedReturn / 12 / 100, j);

@@ -302,7 +302,7 @@ namespace MintES
             // For 15 Aug 2023: minus one year gives 15 Aug 2022, minus 4 months gives 15 Apr 2022,
             // minus 14 days gives 1 Apr 2022.
             aDt = aDt.AddMonths((DateTime.Today.Month - 4) * -1);
-            aDt = aDt.AddDays((DateTime.Today.Day - 1) * -1);
+            aDt = aDt.AddDays((aDt.Day - 1) * -1);
             xDate1 = aDt.ToString("yyyy-MM-dd");
 
             aDt = DateTime.Today;
@@ -316,7 +316,7 @@ namespace MintES
 
                 aDt = aDt.AddYears(-2);
                 aDt = aDt.AddMonths((DateTime.Today.Month - 4) * -1);
-                aDt = aDt.AddDays((DateTime.Today.Day - 1) * -1);
+                aDt = aDt.AddDays((aDt.Day - 1) * -1);
                 xDate1 = aDt.ToString("yyyy-MM-dd");
 
             }

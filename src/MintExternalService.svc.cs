@@ -406,10 +406,8 @@ namespace MintES
             }
 
             chart.Series.SeriesLabel = chart.ChartData["B1", "B1"];
-            // The category and value ranges cover rows 2 and 3 only, so the pie draws Equity and
-            // Debt but not Gold or Other.
-            chart.Categories.CategoryLabels = chart.ChartData["D2", "D3"];
-            chart.Series[0].Values = chart.ChartData["C2", "C3"];
+            chart.Categories.CategoryLabels = chart.ChartData["D2", "D5"];
+            chart.Series[0].Values = chart.ChartData["C2", "C5"];
 
             // An explicit data point is added for each value so slices can be styled one by one.
             for (int i = 0; i < chart.Series[0].Values.Count; i++) {

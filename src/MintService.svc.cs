@@ -359,10 +359,10 @@ namespace MintES
 
             ////Set chart data range                  
             chart.Series.SeriesLabel = chart.ChartData["A1", "A1"];
-            // These ranges always span ten rows, A2 to A11 and B2 to B11, whatever number of
-            // sectors came back.
-            chart.Categories.CategoryLabels = chart.ChartData["A2", "A11"];
-            chart.Series[0].Values = chart.ChartData["B2", "B11"];
+            // After the loop a is the last data row number in the sheet, so the ranges cover the
+            // sectors that came back.
+            chart.Categories.CategoryLabels = chart.ChartData["A2", "A" + a.ToString()];
+            chart.Series[0].Values = chart.ChartData["B2", "B" + a.ToString()];
 
             a = 0;
             foreach (System.Data.DataRow dw in dttopsectors.Rows)

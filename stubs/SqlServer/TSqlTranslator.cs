@@ -6,12 +6,16 @@
 //   - isnull(a, b) becomes ifnull(a, b);
 //   - the dbo. schema prefix is dropped;
 //   - table names are matched case-insensitively to the database's tables (MariaDB's are
-//     case-sensitive on Linux, SQL Server's are not).
-// @parameters stay as they are; MySqlCommand binds them.
+//     case-sensitive on Linux, SQL Server's are not);
+//   - a date written day first, 'dd-MM-yyyy' or 'dd/MM/yyyy', becomes 'yyyy-MM-dd', as the back
+//     office's SQL Server reads it (DATEFORMAT dmy); 'yyyy-MM-dd' stays as it is.
+// @parameters stay as they are; MySqlCommand binds them, their values' day-first dates turned the
+// same way (DayFirstDate).
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace SqlServerStandIn
 {
@@ -41,10 +45,17 @@ namespace SqlServerStandIn
                 var t = tokens[i];
                 if (t.Is("isnull")) tokens[i] = new Token(TokenKind.Word, "ifnull");
                 else if (t.Kind == TokenKind.Word && byLower.ContainsKey(t.Text)) tokens[i] = new Token(TokenKind.Word, byLower[t.Text]);
+                else if (t.Kind == TokenKind.String) tokens[i] = new Token(TokenKind.String, DayFirstDate(t.Text));
             }
             var output = new StringBuilder();
             foreach (var t in RewriteSelectLists(tokens)) output.Append(t.Text);
             return output.ToString();
+        }
+
+        /// <summary>dd-MM-yyyy or dd/MM/yyyy, alone or in quotes, as yyyy-MM-dd; any other text as it is.</summary>
+        public static string DayFirstDate(string text)
+        {
+            return Regex.Replace(text, @"^('?)(\d{2})[-/](\d{2})[-/](\d{4})('?)$", "$1$4-$3-$2$5");
         }
 
         // ---- Tokens -----------------------------------------------------------------------

@@ -199,7 +199,7 @@ namespace SqlServerStandIn
                 if (Program.Trace) Program.Log("connection " + id + ": " + sql);
                 using (var cmd = new MySqlCommand(sql, maria))
                 {
-                    foreach (var p in parameters) cmd.Parameters.AddWithValue(p.Key, p.Value);
+                    foreach (var p in parameters) cmd.Parameters.AddWithValue(p.Key, TSqlTranslator.DayFirstDate(p.Value));
                     // The whole result is read before anything is sent, so a MariaDB error met
                     // half-way still reaches the client as one clean ERROR.
                     ResultSet rs;

@@ -1,6 +1,7 @@
 // The service class called directly. Figures from tests/data/*.sql (day d = CURDATE() - (1001 - d)).
 using System;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using Xunit;
 
@@ -46,6 +47,33 @@ namespace MintES.Tests
         }
 
         [Fact]
+        public void AllocationYTDReadsDayFirstDatesInADayFirstCulture()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                var ymd = new MintExternalService().AllocationYTD("103139", "10005001", Ymd(Day(0)), Ymd(Day(1000)));
+                CultureInfo.CurrentCulture = new CultureInfo("en-IN");
+                // toDate is yesterday, so the closing balance is valued from navexl.
+                var dmy = new MintExternalService().AllocationYTD("103139", "10005001", Day(0).ToString("dd-MM-yyyy"), Day(1000).ToString("dd-MM-yyyy"));
+                Func<DataTable, string[]> rows = t => t.Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray)).ToArray();
+                Assert.Equal(75100, Cell(dmy, 7, "TOTAL"));
+                Assert.Equal(rows(ymd), rows(dmy));
+            }
+            finally { CultureInfo.CurrentCulture = culture; }
+        }
+
+        [Fact]
+        public void AllocationSinceInceptionValuesTheClosingBalanceAtToDate()
+        {
+            // All units at day 900's NAVs (101: 19, 102: 50, 103: 19.5, 104: 109):
+            // 500x19 + 400x50 + 1100x19.5 + 210x109 = 9500 + 20000 + 21450 + 22890.
+            var t = new MintExternalService().AllocationSinceInception("103139", "10005001", Ymd(Day(0)), Ymd(Day(900)));
+            Assert.Equal("Closing Balance", t.Rows[7]["Head"]);
+            Assert.Equal(new double[] { 29500, 21450, 22890, 73840 }, new[] { "EQUITY", "HYBRID", "DEBT", "TOTAL" }.Select(c => Cell(t, 7, c)));
+        }
+
+        [Fact]
         public void CashFlowSummaryOverAWindowWithASaleAPurchaseAndAPayout()
         {
             // Days 600-636 hold the sale of 500 units of 101 at 16 (8000), 100 units of 103 at 18.18
@@ -63,9 +91,9 @@ namespace MintES.Tests
         }
 
         [Theory]
-        [InlineData(500, 6, 2.5, 29)]   // j = 1 .. 29 (< 30)
+        [InlineData(500, 6, 2.5, 30)]   // j = 1 .. 30 (2.5 x 12)
         [InlineData(1000, 12, 0, 0)]
-        public void FutureValueOfSipSumsMonthlyCompoundingBelowYrsTimes12(double sip, double rate, double yrs, int terms)
+        public void FutureValueOfSipSumsMonthlyCompoundingOverYrsTimes12(double sip, double rate, double yrs, int terms)
         {
             // Geometric sum q + q^2 + ... + q^terms with q = 1 + rate / 1200.
             double q = 1 + rate / 1200;

@@ -10,6 +10,7 @@ using System.Text.RegularExpressions;
 using DocumentFormat.OpenXml.Packaging;
 using Xunit;
 using A = DocumentFormat.OpenXml.Drawing;
+using C = DocumentFormat.OpenXml.Drawing.Charts;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -41,6 +42,20 @@ namespace MintES.Tests
                 return part.Presentation.SlideIdList.Elements<DocumentFormat.OpenXml.Presentation.SlideId>()
                     .Select(id => ((SlidePart)part.GetPartById(id.RelationshipId)).Slide.Descendants<A.Text>().Select(t => t.Text).ToList())
                     .ToList();
+            }
+        }
+
+        // The category slots of the chart on the slide whose first text is the title: each label,
+        // or null for an empty slot.
+        static string[] ChartCategories(string path, string title)
+        {
+            using (var doc = PresentationDocument.Open(path, false))
+            {
+                var slide = doc.PresentationPart.SlideParts.Single(p => p.Slide.Descendants<A.Text>().First().Text == title);
+                var cache = slide.ChartParts.Single().ChartSpace.Descendants<C.CategoryAxisData>().Single().Descendants<C.StringCache>().Single();
+                var labels = new string[cache.PointCount.Val.Value];
+                foreach (var point in cache.Elements<C.StringPoint>()) labels[point.Index.Value] = point.NumericValue.Text;
+                return labels;
             }
         }
 
@@ -81,6 +96,23 @@ namespace MintES.Tests
             var goals = deck.Single(s => s[0] == "Goal Summary");
             Assert.Contains("₹15,000", goals);
             Assert.Equal("Completed (0.75%)", Card(goals, "College Fund")[0]);
+        }
+
+        [Fact]
+        public void GroupDeckChartsAndSipTableShowEveryRow()
+        {
+            // Each client's name row (its SIP sum) comes before that client's scheme rows.
+            var sip = Deck(Group.Value).Single(s => s[0] == " Current SIP");
+            Assert.Equal(new[] { "Jamie Morgan", "₹ 5,000", "Alpha Midcap Fund - Growth", "₹ 5,000",
+                                 "Riley Morgan", "₹ 5,000", "Alpha Midcap Fund - Growth", "₹ 5,000", "Grand Total" },
+                         sip.Skip(sip.IndexOf("Sum of Amount (₹)") + 1).Take(9));
+            // Gold: 10 % of 103 (22000); other: 10 % of 102 (20000).
+            var pie = ChartCategories(Group.Value.Msg, "Portfolio By Asset Allocation");
+            Assert.Equal(new[] { "Equity", "Debt", "Gold", "Other" }, pie.Select(c => c.Substring(0, c.IndexOf(' '))));
+            // The group holds all four fact sheets: eight sectors, fewer than the ten slots.
+            var sectors = ChartCategories(Group.Value.Msg, "Top Sectors");
+            Assert.Equal(new[] { "AAA", "Automobile", "Consumer", "Energy", "Financials", "Healthcare", "Information Technology", "Sovereign" },
+                         sectors.OrderBy(c => c, StringComparer.Ordinal));
         }
 
         [Fact]
