@@ -118,8 +118,8 @@ namespace MintES
             SqlDataAdapter da1 = new SqlDataAdapter(cmd1);
 
             Con.Open();
-            da1.Fill(ds);
-            Con.Close();
+            try { da1.Fill(ds); }
+            finally { Con.Close(); }
             // Net Addition = Purchase + Switch In - Switch Out - Div. PayOut - Redemption, using
             // positions 1 to 5. For example, 1000 + 200 - 100 - 50 - 300 = 750.
             DataRow dr = ds.Tables[0].NewRow();
@@ -194,8 +194,8 @@ namespace MintES
                 AddAllocationParameters(da11.SelectCommand, xBid, xCid, fromDate, toDate);
                 DataSet ds11 = new DataSet();
                 Con.Open();
-                da11.Fill(ds11);
-                Con.Close();
+                try { da11.Fill(ds11); }
+                finally { Con.Close(); }
                 j = 0;
                 k = 2;
 
@@ -254,8 +254,8 @@ namespace MintES
 
                 DataSet ds13 = new DataSet();
                 Con.Open();
-                da13.Fill(ds13);
-                Con.Close();
+                try { da13.Fill(ds13); }
+                finally { Con.Close(); }
                 j = 0;
                 k = 2;
                 // The array is laid out as before: the opening outflow, then dated transactions,
@@ -310,8 +310,8 @@ namespace MintES
 
                 DataSet ds20 = new DataSet();
                 Con.Open();
-                da20.Fill(ds20);
-                Con.Close();
+                try { da20.Fill(ds20); }
+                finally { Con.Close(); }
                 j = 0;
                 k = 2;
                 CashFlow[] cf1 = new CashFlow[ds20.Tables[0].Rows.Count + k];
@@ -335,7 +335,7 @@ namespace MintES
                 if (ds20.Tables[0].Rows.Count > 0 || (Convert.ToDouble(ds.Tables[0].Rows[0]["DEBT"]) + Convert.ToDouble(ds.Tables[0].Rows[1]["DEBT"]) + Convert.ToDouble(ds.Tables[0].Rows[2]["DEBT"])) > 0)
                     debt = debtxirr.ToString();
                 else
-                    debt = "";
+                    debt = "0.00";
             }
 
             // The total cash flows include all schemes, with no objective filter and no join to
@@ -357,8 +357,8 @@ namespace MintES
 
             DataSet ds19 = new DataSet();
             Con.Open();
-            da19.Fill(ds19);
-            Con.Close();
+            try { da19.Fill(ds19); }
+            finally { Con.Close(); }
             j = 0;
             k = 2;
             // The total XIRR is always computed, even when nothing was invested. Its result then

@@ -39,11 +39,14 @@ namespace MintES
             DataTable dtSch = new DataTable();
             cmd = new SqlCommand("select schid=exlcode from schMarking where schType='Y'", Con);
             Con.Open();
-            SqlDataReader dr1 = cmd.ExecuteReader();
-            dtSch.Load(dr1);
-            Con.Close();
+            try
+            {
+                SqlDataReader dr1 = cmd.ExecuteReader();
+                dtSch.Load(dr1);
+            }
+            finally { Con.Close(); }
             // This builds the "in (...)" list from the scheme codes marked 'Y'. The closing
-            // bracket is added only after the last code, so "a,b,c" becomes "in (a,b,c)".
+            // bracket is added after the last code, so "a,b,c" becomes "in (a,b,c)".
             string schSatelliteGroup = "and schemes.schid in (";
 
             int schRowCount = dtSch.Rows.Count;
@@ -59,6 +62,8 @@ namespace MintES
                     schSatelliteGroup = schSatelliteGroup + dr["schid"].ToString() + ",";
 
             }
+            // With no scheme marked, "in (null)" closes the list and matches no scheme.
+            if (schRowCount == 0) schSatelliteGroup = schSatelliteGroup + "null)";
 
             // For category "A" the holdings are filtered by the applicant's own appid. Otherwise
             // they are filtered by the client at level98 of the reporting hierarchy, which pulls
@@ -115,8 +120,8 @@ namespace MintES
             MySqlDataAdapter daOS = new MySqlDataAdapter(cmdAS);
 
             mintCon.Open();
-            daOS.Fill(accountStatements);
-            mintCon.Close();
+            try { daOS.Fill(accountStatements); }
+            finally { mintCon.Close(); }
 
 
             double totalAmount = Convert.ToDouble(pptApplicantTotal);
@@ -277,9 +282,12 @@ namespace MintES
             DataTable dtSch = new DataTable();
             cmd = new SqlCommand("select schid=exlcode from schMarking where schType='R'", Con);
             Con.Open();
-            SqlDataReader dr1 = cmd.ExecuteReader();
-            dtSch.Load(dr1);
-            Con.Close();
+            try
+            {
+                SqlDataReader dr1 = cmd.ExecuteReader();
+                dtSch.Load(dr1);
+            }
+            finally { Con.Close(); }
             // This builds the "in (...)" list from the scheme codes marked 'R', closing the
             // bracket after the last code.
             string schSatelliteGroup = "and schemes.schid in (";
@@ -297,6 +305,8 @@ namespace MintES
                     schSatelliteGroup = schSatelliteGroup + dr["schid"].ToString() + ",";
 
             }
+            // With no scheme marked, "in (null)" closes the list and matches no scheme.
+            if (schRowCount == 0) schSatelliteGroup = schSatelliteGroup + "null)";
 
             string xFHA = "fh.appid=@appid ";
             if (appCategory == "A")
@@ -344,8 +354,8 @@ namespace MintES
             MySqlDataAdapter daOS = new MySqlDataAdapter(cmdAS);
 
             mintCon.Open();
-            daOS.Fill(accountStatements);
-            mintCon.Close();
+            try { daOS.Fill(accountStatements); }
+            finally { mintCon.Close(); }
 
             double totalAmount = Convert.ToDouble(pptApplicantTotal);
             double totalInv = 0.00;

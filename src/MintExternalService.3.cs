@@ -95,8 +95,8 @@ namespace MintES
             cmd.Parameters.AddWithValue("@grp", xBid + xCid);
             SqlDataAdapter da = new SqlDataAdapter(cmd);
             Con.Open();
-            da.Fill(ds);
-            Con.Close();
+            try { da.Fill(ds); }
+            finally { Con.Close(); }
 
 
 
@@ -173,8 +173,8 @@ namespace MintES
                 DataSet ds3 = new DataSet();
 
                 Con.Open();
-                da3.Fill(ds3);
-                Con.Close();
+                try { da3.Fill(ds3); }
+                finally { Con.Close(); }
                 xn = 0;
                 xnEQ = 2;
 
@@ -247,8 +247,8 @@ namespace MintES
                 DataSet ds3 = new DataSet();
 
                 Con.Open();
-                da3.Fill(ds3);
-                Con.Close();
+                try { da3.Fill(ds3); }
+                finally { Con.Close(); }
                 xn = 0;
                 xnHY = 2;
 
@@ -287,7 +287,7 @@ namespace MintES
                 }
                 else
                 {
-                    hybridxirrEQ = "";
+                    hybridxirrEQ = "0.00";
                 }
 
             }
@@ -311,8 +311,8 @@ namespace MintES
                 DataSet ds5 = new DataSet();
 
                 Con.Open();
-                da5.Fill(ds5);
-                Con.Close();
+                try { da5.Fill(ds5); }
+                finally { Con.Close(); }
                 xn = 0;
                 xnEQ = 2;
 
@@ -350,7 +350,7 @@ namespace MintES
                 }
                 else
                 {
-                    debtxirrEQ = "";
+                    debtxirrEQ = "0.00";
                 }
 
             }
@@ -369,8 +369,8 @@ namespace MintES
             da2.SelectCommand.Parameters.AddWithValue("@grp", xBid + xCid);
             DataSet ds2 = new DataSet();
             Con.Open();
-            da2.Fill(ds2);
-            Con.Close();
+            try { da2.Fill(ds2); }
+            finally { Con.Close(); }
             xn = 0;
             xnEQ = 2;
 

@@ -60,8 +60,8 @@ namespace MintES
                 cmd.CommandTimeout = 0;
                 MySqlDataAdapter dataAdapter = new MySqlDataAdapter(cmd);
                 mintCon.Open();
-                dataAdapter.Fill(dataSetApplicantAllocation);
-                mintCon.Close();
+                try { dataAdapter.Fill(dataSetApplicantAllocation); }
+                finally { mintCon.Close(); }
 
                 // Field<decimal> throws if a column comes back null or as another type, so the
                 // query must keep returning decimal sums for every row.
@@ -88,8 +88,8 @@ namespace MintES
                 cmd.CommandTimeout = 0;
                 dataAdapter = new MySqlDataAdapter(cmd);
                 mintCon.Open();
-                dataAdapter.Fill(dataSetApplicantAllocationTotal);
-                mintCon.Close();
+                try { dataAdapter.Fill(dataSetApplicantAllocationTotal); }
+                finally { mintCon.Close(); }
 
             //assigning serial number to each row
 

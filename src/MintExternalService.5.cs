@@ -49,8 +49,8 @@ namespace MintES
             // The shared connection is opened only for the length of the fill and closed straight
             // after, so later queries can reopen it.
             mintCon.Open();
-            daeGoalId.Fill(dtGoalId);
-            mintCon.Close();
+            try { daeGoalId.Fill(dtGoalId); }
+            finally { mintCon.Close(); }
 
             DataTable dtClient = new DataTable(); dtClient.Columns.Add(new DataColumn("GoalID", typeof(string)));
             dtClient.Columns.Add(new DataColumn("GoalName", typeof(string)));
@@ -122,8 +122,8 @@ namespace MintES
                 cmdGoal.CommandTimeout = 0;
                 MySqlDataAdapter daeGoal = new MySqlDataAdapter(cmdGoal);
                 mintCon.Open();
-                daeGoal.Fill(Goal);
-                mintCon.Close();
+                try { daeGoal.Fill(Goal); }
+                finally { mintCon.Close(); }
                 // Only the first row is read. The query groups on goalid, so a valid id yields
                 // exactly one row.
                 double Amount = Convert.ToDouble(Goal.Rows[0]["amountReqFutureVal"]);
@@ -131,10 +131,10 @@ namespace MintES
                 double currentSIP = Convert.ToDouble(Goal.Rows[0]["sipAmount"]);
                 double InflationRate = Convert.ToDouble(Goal.Rows[0]["InflationRate"]);
                 double ErtrnRate = Convert.ToDouble(Goal.Rows[0]["ExpectedReturn"]);
-                // Years to the target, measured from yesterday and divided by 364, then rounded to
-                // four places. Example: a target 727 days after today is 728 days from yesterday,
+                // Years to the target, measured from yesterday and divided by 365, then rounded to
+                // four places. Example: a target 729 days after today is 730 days from yesterday,
                 // which gives 2.0000 years.
-                double requirementDate = Math.Round((Convert.ToDateTime(Goal.Rows[0]["requirementDate"]) - (DateTime.Today.AddDays(-1)).Date).TotalDays / 364, 4);
+                double requirementDate = Math.Round((Convert.ToDateTime(Goal.Rows[0]["requirementDate"]) - (DateTime.Today.AddDays(-1)).Date).TotalDays / 365, 4);
                 // The monthly SIP is projected by CalculateFVofSIP, using the same expected return
                 // and horizon as the lump sum.
                 double sipFutureValue = CalculateFVofSIP(currentSIP, ErtrnRate, requirementDate);
@@ -244,7 +244,8 @@ namespace MintES
                     // A missing icon file makes Image.FromFile throw, which stops the whole
                     // section.
                     ImageFile = System.Web.Hosting.HostingEnvironment.MapPath(dtClient.Rows[j]["GoalPic"].ToString());
-                    IImageData tempImage1 = presentationSet1.Images.Append(Image.FromFile(ImageFile));
+                    IImageData tempImage1;
+                    using (Image goalIcon = Image.FromFile(ImageFile)) tempImage1 = presentationSet1.Images.Append(goalIcon);
                     // Even j starts a new row at the left (l 20, t +150); odd j goes to the right
                     // column at 515 on the same row. Tops on each slide are therefore 180, 330 and
                     // 480.
@@ -518,7 +519,8 @@ namespace MintES
                     for (; j < Math.Min(dtClient.Rows.Count, 12); j++)
                     {
                         ImageFile = System.Web.Hosting.HostingEnvironment.MapPath(dtClient.Rows[j]["GoalPic"].ToString());
-                        IImageData tempImage1 = presentationSet1.Images.Append(Image.FromFile(ImageFile));
+                        IImageData tempImage1;
+                        using (Image goalIcon = Image.FromFile(ImageFile)) tempImage1 = presentationSet1.Images.Append(goalIcon);
                         // j is still the overall goal index here. Parity alone picks the column,
                         // so the even/odd split keeps lining up with rows on each slide.
                         switch (j)
@@ -765,7 +767,8 @@ namespace MintES
                     for (; j < Math.Min(dtClient.Rows.Count, 18); j++)
                     {
                         ImageFile = System.Web.Hosting.HostingEnvironment.MapPath(dtClient.Rows[j]["GoalPic"].ToString());
-                        IImageData tempImage1 = presentationSet1.Images.Append(Image.FromFile(ImageFile));
+                        IImageData tempImage1;
+                        using (Image goalIcon = Image.FromFile(ImageFile)) tempImage1 = presentationSet1.Images.Append(goalIcon);
                         switch (j)
                         {
                             case 1:

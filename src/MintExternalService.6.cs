@@ -45,8 +45,8 @@ namespace MintES
             xStr += " WHERE f.bid = 103139 AND " + ad + " AND balanceUnits> 0 " ;
             // Each page is a separate query with a fixed LIMIT and OFFSET. The four queries must
             // keep the same joins, filter and order, or rows can repeat or go missing between
-            // slides.
-            xStr += "order by appname  limit 25 OFFSET 0 ";
+            // slides. The folio id orders the folios of one applicant name the same way in each.
+            xStr += "order by appname, f.folioid  limit 25 OFFSET 0 ";
 
 
             MySqlCommand cmd = new MySqlCommand(xStr, mintCon);
@@ -57,8 +57,8 @@ namespace MintES
             // The shared connection is opened only for the fill and closed right after. Each later
             // page query reopens it.
             mintCon.Open();
-            adp.Fill(dtTran);
-            mintCon.Close();
+            try { adp.Fill(dtTran); }
+            finally { mintCon.Close(); }
 
             //Create a blank slide.
             presentationSet1.Slides.Append();
@@ -145,7 +145,7 @@ namespace MintES
                         // the header. DBNull values come out as empty text.
                         table[cCount, rCount + 1].TextFrame.Text = dtTran.Rows[rCount][cCount].ToString();
                     }
-                    ((TextCharacterProperties)table[cCount, rCount].TextFrame.Paragraphs[0].TextRanges[0]).LatinFont = new TextFont("Arial");
+                    ((TextCharacterProperties)table[cCount, rCount + 1].TextFrame.Paragraphs[0].TextRanges[0]).LatinFont = new TextFont("Arial");
 
 
                     // Every data cell is left-aligned here. The pass below centres the
@@ -198,7 +198,7 @@ namespace MintES
             xStr += " Join folioDetails fd on f.folioid = fd.folioid";
             xStr += " JOIN schemes s ON s.schid = f.schid";
             xStr += " WHERE f.bid = 103139 AND " + ad + " AND balanceUnits> 0  ";
-            xStr += "order by appname limit 25 OFFSET 25 ";
+            xStr += "order by appname, f.folioid limit 25 OFFSET 25 ";
             // A fresh DataTable is used so that rows from the earlier page are not mixed into this
             // fill.
             dtTran = new DataTable();
@@ -207,8 +207,8 @@ namespace MintES
             cmd.CommandTimeout = 0;
             adp = new MySqlDataAdapter(cmd);
             mintCon.Open();
-            adp.Fill(dtTran);
-            mintCon.Close();
+            try { adp.Fill(dtTran); }
+            finally { mintCon.Close(); }
 
 
             if (dtTran.Rows.Count > 0)
@@ -286,7 +286,7 @@ namespace MintES
                         {
                             table[cCount, rCount + 1].TextFrame.Text = dtTran.Rows[rCount][cCount].ToString();
                         }
-                        ((TextCharacterProperties)table[cCount, rCount].TextFrame.Paragraphs[0].TextRanges[0]).LatinFont = new TextFont("Arial");
+                        ((TextCharacterProperties)table[cCount, rCount + 1].TextFrame.Paragraphs[0].TextRanges[0]).LatinFont = new TextFont("Arial");
 
 
                         table[cCount, rCount + 1].TextFrame.Paragraphs[0].Alignment = TextAlignmentType.Left;
@@ -334,15 +334,15 @@ namespace MintES
             xStr += " Join folioDetails fd on f.folioid = fd.folioid";
             xStr += " JOIN schemes s ON s.schid = f.schid";
             xStr += " WHERE f.bid = 103139 AND " + ad + " AND balanceUnits> 0 ";
-            xStr += "order by appname limit 25 OFFSET 50 ";
+            xStr += "order by appname, f.folioid limit 25 OFFSET 50 ";
             dtTran = new DataTable();
             cmd = new MySqlCommand(xStr, mintCon);
             cmd.Parameters.AddWithValue("@appid", xAppid);
             cmd.CommandTimeout = 0;
             adp = new MySqlDataAdapter(cmd);
             mintCon.Open();
-            adp.Fill(dtTran);
-            mintCon.Close();
+            try { adp.Fill(dtTran); }
+            finally { mintCon.Close(); }
 
             // With no rows at this offset, no slide is added and nSlideNo stays as it was.
             if (dtTran.Rows.Count > 0)
@@ -414,7 +414,7 @@ namespace MintES
                         {
                             table[cCount, rCount + 1].TextFrame.Text = dtTran.Rows[rCount][cCount].ToString();
                         }
-                        ((TextCharacterProperties)table[cCount, rCount].TextFrame.Paragraphs[0].TextRanges[0]).LatinFont = new TextFont("Arial");
+                        ((TextCharacterProperties)table[cCount, rCount + 1].TextFrame.Paragraphs[0].TextRanges[0]).LatinFont = new TextFont("Arial");
 
 
                         table[cCount, rCount + 1].TextFrame.Paragraphs[0].Alignment = TextAlignmentType.Left;
@@ -460,15 +460,15 @@ namespace MintES
             xStr += " Join folioDetails fd on f.folioid = fd.folioid";
             xStr += " JOIN schemes s ON s.schid = f.schid";
             xStr += " WHERE f.bid = 103139 AND " + ad + " AND balanceUnits> 0 ";
-            xStr += "order by appname limit 25 OFFSET 75 ";
+            xStr += "order by appname, f.folioid limit 25 OFFSET 75 ";
             dtTran = new DataTable();
             cmd = new MySqlCommand(xStr, mintCon);
             cmd.Parameters.AddWithValue("@appid", xAppid);
             cmd.CommandTimeout = 0;
             adp = new MySqlDataAdapter(cmd);
             mintCon.Open();
-            adp.Fill(dtTran);
-            mintCon.Close();
+            try { adp.Fill(dtTran); }
+            finally { mintCon.Close(); }
             // No slide is added when this query returns no rows.
             if (dtTran.Rows.Count > 0)
             {
@@ -539,7 +539,7 @@ namespace MintES
                         {
                             table[cCount, rCount + 1].TextFrame.Text = dtTran.Rows[rCount][cCount].ToString();
                         }
-                        ((TextCharacterProperties)table[cCount, rCount].TextFrame.Paragraphs[0].TextRanges[0]).LatinFont = new TextFont("Arial");
+                        ((TextCharacterProperties)table[cCount, rCount + 1].TextFrame.Paragraphs[0].TextRanges[0]).LatinFont = new TextFont("Arial");
 
 
                         table[cCount, rCount + 1].TextFrame.Paragraphs[0].Alignment = TextAlignmentType.Left;

@@ -31,8 +31,8 @@ namespace MintES
             cmd.CommandTimeout = 0;
             MySql.Data.MySqlClient.MySqlDataAdapter DataadapterGetSip = new MySql.Data.MySqlClient.MySqlDataAdapter(cmd);
             mintCon.Open();
-            DataadapterGetSip.Fill(dt);
-            mintCon.Close();
+            try { DataadapterGetSip.Fill(dt); }
+            finally { mintCon.Close(); }
 
             double[] zerowidth = new double[2];
             // Two extra rows: the header row and the closing Grand Total row.
@@ -179,9 +179,12 @@ namespace MintES
             cmd = new System.Data.SqlClient.SqlCommand("select schid=exlcode from schMarking where schType='G'", Con);
             Con.Open();
             System.Data.SqlClient.SqlDataReader Datareader;
-            Datareader = cmd.ExecuteReader();
-            schids.Load(Datareader);
-            Con.Close();
+            try
+            {
+                Datareader = cmd.ExecuteReader();
+                schids.Load(Datareader);
+            }
+            finally { Con.Close(); }
             // The ids are written into the SQL text as an IN list, not bound as parameters. For
             // ids 5, 9 and 12 the result is "and schemes.schid in (5,9,12)".
             string schIds = "and schemes.schid in (";
@@ -195,6 +198,8 @@ namespace MintES
                 else
                     schIds = schIds + drp["schid"].ToString() + ",";
             }
+            // With no scheme marked, "in (null)" closes the list and matches no scheme.
+            if (cnt == 0) schIds = schIds + "null)";
             string appcond = "fh.appid=@appid ";
             if (appCategory == "A")
                 appcond = "c.appid=@appid ";
@@ -211,8 +216,8 @@ namespace MintES
             cmdMysql.CommandTimeout = 0;
             MySql.Data.MySqlClient.MySqlDataAdapter DataadapterGetGreen = new MySql.Data.MySqlClient.MySqlDataAdapter(cmdMysql);
             mintCon.Open();
-            DataadapterGetGreen.Fill(dt);
-            mintCon.Close();
+            try { DataadapterGetGreen.Fill(dt); }
+            finally { mintCon.Close(); }
 
             // pptApplicantTotal is the denominator for every allocation percentage.
             double appTotal = System.Convert.ToDouble(pptApplicantTotal);

@@ -132,7 +132,7 @@ namespace MintES
             AddCashFlowParameters(_dAdapter1, xAppid, fromDate, toDate);
             // The shared connection is opened only around each Fill and closed straight after it.
             mintCon.Open();
-            _dAdapter1.Fill(_dTable1); mintCon.Close();
+            try { _dAdapter1.Fill(_dTable1); } finally { mintCon.Close(); }
             foreach (DataRow row in _dTable1.Rows)
             {
                 // Any AUMObjective other than "Equity" or "Hybrid" is counted as debt. This
@@ -203,7 +203,7 @@ namespace MintES
             _dAdapter1 = new MySqlDataAdapter(xStr, mintCon);
             AddCashFlowParameters(_dAdapter1, xAppid, fromDate, toDate);
             mintCon.Open();
-            _dAdapter1.Fill(_dTable1); mintCon.Close();
+            try { _dAdapter1.Fill(_dTable1); } finally { mintCon.Close(); }
             foreach (DataRow row in _dTable1.Rows)
             {
                 if (row["AUMObjective"].ToString() == "Equity")
@@ -266,7 +266,7 @@ namespace MintES
             _dAdapter1 = new MySqlDataAdapter(xStr, mintCon);
             AddCashFlowParameters(_dAdapter1, xAppid, fromDate, toDate);
             mintCon.Open();
-            _dAdapter1.Fill(_dTable1); mintCon.Close();
+            try { _dAdapter1.Fill(_dTable1); } finally { mintCon.Close(); }
             foreach (DataRow row in _dTable1.Rows)
             {
                 if (row["AUMObjective"].ToString() == "Equity")
@@ -354,7 +354,7 @@ namespace MintES
             // bound even where the SQL does not refer to them.
             _dAdapter1.SelectCommand.Parameters.AddWithValue("@openingDate", dt1Date);
             mintCon.Open();
-            _dAdapter1.Fill(_dTable1); mintCon.Close();
+            try { _dAdapter1.Fill(_dTable1); } finally { mintCon.Close(); }
             foreach (DataRow row in _dTable1.Rows)
             {
                 if (row["AUMObjective"].ToString() == "Equity")
@@ -429,7 +429,7 @@ namespace MintES
             _dAdapter1 = new MySqlDataAdapter(xStr, mintCon);
             AddCashFlowParameters(_dAdapter1, xAppid, fromDate, toDate);
             mintCon.Open();
-            _dAdapter1.Fill(_dTable1); mintCon.Close();
+            try { _dAdapter1.Fill(_dTable1); } finally { mintCon.Close(); }
             foreach (DataRow row in _dTable1.Rows)
             {
                 if (row["AUMObjective"].ToString() == "Equity")
@@ -513,7 +513,7 @@ namespace MintES
             _dAdapter1 = new MySqlDataAdapter(xStr, mintCon);
             AddCashFlowParameters(_dAdapter1, xAppid, fromDate, toDate);
             mintCon.Open();
-            _dAdapter1.Fill(_dTable1); mintCon.Close();
+            try { _dAdapter1.Fill(_dTable1); } finally { mintCon.Close(); }
 
             double xirr_tolerance = 0.0001;
             int num_of_iteration = 200;

@@ -48,9 +48,10 @@ namespace MintES
                     presentationSet1.SlideSize.Size = new SizeF(1000, 700);
                     string FileName = slideSet(mes.Bid, mes.appid);
 
-                    // Success and failure both return normally with a Status field, and a failure
-                    // carries the exception message in ServiceMSG.
-                    string xattach = "{\"Status\":\"True\",\"ServiceMSG\":\"" + FileName + "\"}";
+                    // Success and failure both return normally with a Status field. Success carries
+                    // the deck's file name in pptFiles and a failure the exception message, each
+                    // encoded as a JSON string.
+                    string xattach = "{\"Status\":\"True\",\"ServiceMSG\":\"" + System.Web.HttpUtility.JavaScriptStringEncode(System.IO.Path.GetFileName(FileName)) + "\"}";
 
                     WebOperationContext.Current.OutgoingResponse.ContentType = "text/json";
                     return new MemoryStream(Encoding.UTF8.GetBytes(xattach));
@@ -58,7 +59,7 @@ namespace MintES
                 }
                 catch (Exception ex)
                 {
-                    string xattach = "{\"Status\":\"False\",\"ServiceMSG\":\"" + ex.Message.ToString() + "\"}";
+                    string xattach = "{\"Status\":\"False\",\"ServiceMSG\":\"" + System.Web.HttpUtility.JavaScriptStringEncode(ex.Message.ToString()) + "\"}";
 
                     WebOperationContext.Current.OutgoingResponse.ContentType = "text/json";
                     return new MemoryStream(Encoding.UTF8.GetBytes(xattach));
@@ -236,8 +237,8 @@ namespace MintES
 
             // The connection is opened only around Fill and closed right after.
             mintCon.Open();
-            ad.Fill(dsNew);
-            mintCon.Close();
+            try { ad.Fill(dsNew); }
+            finally { mintCon.Close(); }
 
             string strMonths = "";
             Int32 idays;
@@ -409,10 +410,10 @@ namespace MintES
                     else
                     {
                         // Data rows 0–8 are shown as whole numbers with grouping. Data row 9 is
-                        // shown with two decimals.
+                        // shown with two decimals. An empty value leaves the cell blank.
                         if (dsNew.Rows[i][j + 1].ToString() != "" && i < 9)
                             table[j, i + 1].TextFrame.Text = Convert.ToDouble(dsNew.Rows[i][j + 1]).ToString("##,##,###");
-                        else
+                        else if (dsNew.Rows[i][j + 1].ToString() != "")
                             table[j, i + 1].TextFrame.Text = Convert.ToDouble(dsNew.Rows[i][j + 1]).ToString("##,##,##0.00");
 
                         table[j, i + 1].TextFrame.Paragraphs[0].Alignment = Spire.Presentation.TextAlignmentType.Right;

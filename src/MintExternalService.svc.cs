@@ -34,7 +34,7 @@ namespace MintES
             DataSet ds1 = new DataSet();
 
             // The earliest purchase NAV date anchors the timeline; with no purchases min() returns
-            // NULL and the conversion below throws, so this method needs at least one purchase.
+            // NULL and the timeline starts yesterday, the day it ends.
             xStr = "select min(navDate) as dt from purchaseTxns p JOIN folios f ON p.folioid = f.folioid join clients c on f.appid=c.appid join reportingHierarchies rh ON rh.level100 =c.uid JOIN clients fh ON rh.level98 = fh.uid AND fh.appid" +
                    " AND f.bid = 103139 AND " + xFilter + " ";
             cmdMySql = new MySqlCommand(xStr, mintCon);
@@ -42,11 +42,11 @@ namespace MintES
             cmdMySql.Parameters.AddWithValue("@appid", xAppid);
             MySqlDataAdapter sqlDa = new MySqlDataAdapter(cmdMySql);
             Con.Open();
-            sqlDa.Fill(ds1);
-            Con.Close();
+            try { sqlDa.Fill(ds1); }
+            finally { Con.Close(); }
 
             string FirstDate;
-            DateTime dt = Convert.ToDateTime(ds1.Tables[0].Rows[0]["dt"]);
+            DateTime dt = ds1.Tables[0].Rows[0]["dt"] == DBNull.Value ? DateTime.Today.AddDays(-1) : Convert.ToDateTime(ds1.Tables[0].Rows[0]["dt"]);
             FirstDate = dt.ToString("yyyy-MM-dd");
             string ToDate;
             // The series ends yesterday, matching the last NAV date expected to be loaded.
@@ -69,7 +69,7 @@ namespace MintES
                     " ifnull((select sum(ifnull(amount, 0)) from divPayout p JOIN folios f ON p.folioid = f.folioid join clients c on f.appid = c.appid join reportingHierarchies rh ON rh.level100 = c.uid JOIN clients fh ON rh.level98 = fh.uid AND fh.appid" +
                     " AND f.bid = 103139 AND " + xFilter + " AND navDate <= Tdate),0) as NetAmt, " +
                     " (SELECT ifnull(sum(round(greatest((SELECT ifnull(sum(units), 0) FROM purchaseTxns p WHERE p.folioid = f.folioid and navDate <= Tdate)" +
-                    " - (SELECT ifnull(sum(units), 0) FROM sellTxns s WHERE s.folioid = f.folioid and navDate <= Tdate), 0) * navHistory.nav, 0)), 2) as CuuVal" +
+                    " - (SELECT ifnull(sum(units), 0) FROM sellTxns s WHERE s.folioid = f.folioid and navDate <= Tdate), 0) * navHistory.nav, 0)), 0) as CuuVal" +
                     " FROM folios f join clients c on f.appid = c.appid join reportingHierarchies rh ON rh.level100 = c.uid JOIN clients fh ON rh.level98 = fh.uid AND fh.appid" +
                     " AND f.bid = 103139 AND " + xFilter + " JOIN navHistory ON f.schid = navHistory.schid Where navHistory.navDate = Tdate ) as CurrVal " +
 
@@ -84,8 +84,8 @@ namespace MintES
             cmdMySql.Parameters.AddWithValue("@appid", xAppid);
             MySqlDataAdapter MySqlda1 = new MySqlDataAdapter(cmdMySql);
             Con.Open();
-            MySqlda1.Fill(tempDs);
-            Con.Close();
+            try { MySqlda1.Fill(tempDs); }
+            finally { Con.Close(); }
 
             string[,] NavData = { { "Date", "Net Investment", "Market Value" },
                             { "01-Jan-2021", "25000", "25000" }, { "20-Jan-2021", "50000", "90000" }, {"30-Jan-2021", "70000", "100000" },
@@ -263,8 +263,8 @@ namespace MintES
             cmd.Parameters.AddWithValue("@appid", xAppid);
             MySqlDataAdapter MySqlda1 = new MySqlDataAdapter(cmd);
             mintCon.Open();
-            MySqlda1.Fill(tempDs);
-            mintCon.Close();
+            try { MySqlda1.Fill(tempDs); }
+            finally { mintCon.Close(); }
 
 
             // Four columns by two rows; cell indexing is [column, row], so row 0 holds captions
@@ -295,6 +295,8 @@ namespace MintES
             // pptCurrentValue and pptCAGR are set here for later slides; slideAssetPieChart
             // divides by pptCurrentValue, so this method must run before it.
             if (tempDs.Tables[0].Rows.Count > 0) {
+                // With no open lots every sum is NULL; it counts as 0.
+                foreach (DataColumn c in tempDs.Tables[0].Columns) if (tempDs.Tables[0].Rows[0][c] == DBNull.Value) tempDs.Tables[0].Rows[0][c] = 0;
                 pptCurrentValue = Convert.ToDouble(tempDs.Tables[0].Rows[0]["marketvalue"]).ToString();
                 pptCAGR = Convert.ToDouble(tempDs.Tables[0].Rows[0]["cagr"]).ToString();
                 tbl[0, 1].TextFrame.Text = "(₹)" + Convert.ToDouble(tempDs.Tables[0].Rows[0]["puchasecost"]).ToString("##,##,###");
@@ -354,9 +356,11 @@ namespace MintES
             cmd.Parameters.AddWithValue("@appid", xAppid);
             MySqlDataAdapter MySqlda1 = new MySqlDataAdapter(cmd);
             mintCon.Open();
-            MySqlda1.Fill(dtTemp);
-            mintCon.Close();
+            try { MySqlda1.Fill(dtTemp); }
+            finally { mintCon.Close(); }
 
+            // With no folios every sum is NULL; it counts as 0.
+            foreach (DataColumn c in dtTemp.Columns) if (dtTemp.Rows[0][c] == DBNull.Value) dtTemp.Rows[0][c] = 0;
             dtChart.Columns.Add(new DataColumn("Assets", typeof(string)));
             dtChart.Columns.Add(new DataColumn("Amount", typeof(string)));
             dtChart.Columns.Add(new DataColumn("Share", typeof(string)));

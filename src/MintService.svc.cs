@@ -56,9 +56,11 @@ namespace MintES
             sqlCommand.CommandTimeout = 0;
             MySqlDataAdapter sqlDA = new MySqlDataAdapter(sqlCommand);
             mintCon.Open();
-            sqlDA.Fill(dtAssetAllocation);
-            mintCon.Close();
+            try { sqlDA.Fill(dtAssetAllocation); }
+            finally { mintCon.Close(); }
 
+            // With no folios, or no fact sheets, a sum is NULL; it counts as 0.
+            foreach (DataColumn c in dtAssetAllocation.Columns) if (dtAssetAllocation.Rows[0][c] == DBNull.Value) dtAssetAllocation.Rows[0][c] = 0;
             RectangleF rect = new RectangleF(40, 100, 800, 400);
             
             
@@ -149,8 +151,8 @@ namespace MintES
             sqlCommand.CommandTimeout = 0;
             MySqlDataAdapter sqlDA = new MySqlDataAdapter(sqlCommand);
             mintCon.Open();
-            sqlDA.Fill(dtTopStocks);
-            mintCon.Close();
+            try { sqlDA.Fill(dtTopStocks); }
+            finally { mintCon.Close(); }
 
             double[] columnWidths = new double[] { 60, 450, 140, 150 };
             // The twelve rows are one header, up to ten holdings (the query limit) and one total
@@ -326,8 +328,8 @@ namespace MintES
             sqlCommand.CommandTimeout = 0;
             MySqlDataAdapter sqlDA = new MySqlDataAdapter(sqlCommand);
             mintCon.Open();
-            sqlDA.Fill(dttopsectors);
-            mintCon.Close();
+            try { sqlDA.Fill(dttopsectors); }
+            finally { mintCon.Close(); }
 
             RectangleF rect = new RectangleF(40, 100, 900, 400);
 
@@ -385,6 +387,7 @@ namespace MintES
                 dataPoint.Index = a;
                 dataPoint.Fill.FillType = Spire.Presentation.Drawing.FillFormatType.Solid;
                 dataPoint.Fill.SolidColor.KnownColor = Spire.Presentation.KnownColors.CadetBlue;
+                chart.Series[0].DataPoints.Add(dataPoint);
 
 
 
@@ -418,8 +421,8 @@ namespace MintES
             sqlCommand.CommandTimeout = 0;
             MySqlDataAdapter sqlDA = new MySqlDataAdapter(sqlCommand);
             mintCon.Open();
-            sqlDA.Fill(dtamc);
-            mintCon.Close();
+            try { sqlDA.Fill(dtamc); }
+            finally { mintCon.Close(); }
 
             // Decimal keeps the summed AUM exact for the share division.
             Decimal totaum;
@@ -493,6 +496,7 @@ namespace MintES
                 dataPoint.Index = a;
                 dataPoint.Fill.FillType = Spire.Presentation.Drawing.FillFormatType.Solid;
                 dataPoint.Fill.SolidColor.KnownColor = Spire.Presentation.KnownColors.CadetBlue;
+                chart.Series[0].DataPoints.Add(dataPoint);
 
 
 

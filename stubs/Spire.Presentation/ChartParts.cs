@@ -78,7 +78,7 @@ namespace Spire.Presentation.Charts.Entity
 
         public void Add(ChartDataPoint point)
         {
-            if (!items.Contains(point)) items.Add(point);
+            items.Add(point);
         }
     }
 }

@@ -96,12 +96,9 @@ namespace Spire.Presentation.Charts
 
     public class ChartDataPoint
     {
-        // The callers build a point for a series and style it; some never pass it to
-        // DataPoints.Add. The point is bound to its series here, so what they set is written
-        // either way; Add of the same point does not list it twice.
+        // A point is written only once it is passed to its series' DataPoints.Add.
         public ChartDataPoint(ChartSeriesDataFormat series)
         {
-            series.DataPoints.Add(this);
         }
 
         public int Index { get; set; }

@@ -2,12 +2,15 @@
 // Figures from tests/data/mint.sql; yesterday's NAVs: 101: 20, 102: 50, 103: 20, 104: 110.
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Web.Script.Serialization;
 using DocumentFormat.OpenXml.Packaging;
+using MySql.Data.MySqlClient;
 using Xunit;
 using A = DocumentFormat.OpenXml.Drawing;
 using C = DocumentFormat.OpenXml.Drawing.Charts;
@@ -21,15 +24,36 @@ namespace MintES.Tests
         const string Base = "http://127.0.0.1:8081/";
         static readonly Lazy<(string Status, string Msg)> Group = new Lazy<(string, string)>(() => Post("103139", "5001", "F", "YOUR_SECRET_KEY"));
 
+        // The site's pptFiles/ folder, where the service saves the decks.
+        static readonly string PptFiles = FindPptFiles();
+
+        static string FindPptFiles()
+        {
+            var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            while (!Directory.Exists(Path.Combine(dir.FullName, "src", "pptFiles")))
+                dir = dir.Parent;
+            return Path.Combine(dir.FullName, "src", "pptFiles");
+        }
+
         static (string Status, string Msg) Post(string bid, string appid, string category, string key)
         {
             string json = "{\"Bid\":\"" + bid + "\",\"appid\":\"" + appid + "\",\"appCategory\":\"" + category + "\",\"secretKey\":\"" + key + "\"}";
             using (var http = new HttpClient { Timeout = TimeSpan.FromMinutes(3) })
             {
                 var response = http.PostAsync(Base + "MintExternalService.svc/MintES", new StringContent(json, Encoding.UTF8, "application/json")).Result;
-                var m = Regex.Match(response.Content.ReadAsStringAsync().Result, "^\\{\"Status\":\"(.*)\",\"ServiceMSG\":\"(.*)\"\\}$");
-                Assert.True(m.Success, "unexpected answer");
-                return (m.Groups[1].Value, m.Groups[2].Value);
+                var answer = new JavaScriptSerializer().Deserialize<Dictionary<string, string>>(response.Content.ReadAsStringAsync().Result);
+                Assert.Equal(new[] { "Status", "ServiceMSG" }, answer.Keys);
+                return (answer["Status"], answer["ServiceMSG"]);
+            }
+        }
+
+        // Runs a statement on MariaDB, which holds the back office tables as backoffice.*.
+        static void Sql(string statement)
+        {
+            using (var con = new MySqlConnection(ConfigurationManager.ConnectionStrings["MySql"].ConnectionString))
+            {
+                con.Open();
+                new MySqlCommand(statement, con).ExecuteNonQuery();
             }
         }
 
@@ -59,11 +83,19 @@ namespace MintES.Tests
             }
         }
 
+        // The cached texts and values of the chart on a slide whose first text starts with title.
+        static List<string> ChartTexts(string path, string title)
+        {
+            using (var doc = PresentationDocument.Open(path, false))
+                return doc.PresentationPart.SlideParts.First(p => p.Slide.Descendants<A.Text>().First().Text.StartsWith(title))
+                    .ChartParts.Single().ChartSpace.Descendants<C.NumericValue>().Select(v => v.Text).ToList();
+        }
+
         static List<List<string>> Deck((string Status, string Msg) answer)
         {
             Assert.Equal("True", answer.Status);
-            Assert.True(File.Exists(answer.Msg), answer.Msg);
-            return Slides(answer.Msg);
+            Assert.True(File.Exists(Path.Combine(PptFiles, answer.Msg)), answer.Msg);
+            return Slides(Path.Combine(PptFiles, answer.Msg));
         }
 
         // The goal card's three percentage labels that follow the goal's name.
@@ -78,7 +110,8 @@ namespace MintES.Tests
         public void GroupDeckShowsTheSampleFigures()
         {
             var deck = Deck(Group.Value);
-            Assert.EndsWith("pptFiles/103139_5001.pptx", Group.Value.Msg.Replace('\\', '/'));
+            // The answer names the deck in pptFiles/, not the server's path to it.
+            Assert.Equal("103139_5001.pptx", Group.Value.Msg);
             Assert.Equal(22, deck.Count);
             var cagr = deck[7];
             Assert.StartsWith("Portfolio As On ", cagr[0]);
@@ -107,10 +140,10 @@ namespace MintES.Tests
                                  "Riley Morgan", "₹ 5,000", "Alpha Midcap Fund - Growth", "₹ 5,000", "Grand Total" },
                          sip.Skip(sip.IndexOf("Sum of Amount (₹)") + 1).Take(9));
             // Gold: 10 % of 103 (22000); other: 10 % of 102 (20000).
-            var pie = ChartCategories(Group.Value.Msg, "Portfolio By Asset Allocation");
+            var pie = ChartCategories(Path.Combine(PptFiles, Group.Value.Msg), "Portfolio By Asset Allocation");
             Assert.Equal(new[] { "Equity", "Debt", "Gold", "Other" }, pie.Select(c => c.Substring(0, c.IndexOf(' '))));
             // The group holds all four fact sheets: eight sectors, fewer than the ten slots.
-            var sectors = ChartCategories(Group.Value.Msg, "Top Sectors");
+            var sectors = ChartCategories(Path.Combine(PptFiles, Group.Value.Msg), "Top Sectors");
             Assert.Equal(new[] { "AAA", "Automobile", "Consumer", "Energy", "Financials", "Healthcare", "Information Technology", "Sovereign" },
                          sectors.OrderBy(c => c, StringComparer.Ordinal));
         }
@@ -128,7 +161,6 @@ namespace MintES.Tests
         public void CategoryAGivesTheApplicantsOwnFigures()
         {
             var answer = Post("103139", "5002", "A", "YOUR_SECRET_KEY");
-            Assert.EndsWith("103139_5002.pptx", answer.Msg);
             var cagr = Deck(answer)[7];
             // Jamie's lots only (folios 1-4): 5000 + 16000 + 1818 + 10500 + 1100 + 5000 + 5000 = 44418
             // at cost, 10000 + 22000 + 12100 + 10000 = 54100 now; the group's 64818 / 75100 add Riley's
@@ -136,6 +168,30 @@ namespace MintES.Tests
             Assert.Contains("(₹)44,418", cagr);
             Assert.Contains("(₹)54,100", cagr);
             Assert.DoesNotContain("(₹)75,100", cagr);
+        }
+
+        [Fact]
+        public void ClientWithoutHoldingsGetsADeckOfZeros()
+        {
+            // Casey (5004) has no folios: every sum of the journey, CAGR and cap queries is NULL.
+            var deck = Deck(Post("103139", "5004", "A", "YOUR_SECRET_KEY"));
+            string path = Path.Combine(PptFiles, "103139_5004.pptx");
+            Assert.Contains("Market Value [ Rs.  ]", ChartTexts(path, "My Journey"));
+            Assert.Equal(new[] { "(₹)", "(₹)", "(₹)", "0.00%" }, deck[7].Skip(deck[7].IndexOf("CAGR %") + 1).Take(4));
+            Assert.Contains("Large Cap : 0.00 %", ChartTexts(path, "Category Allocation"));
+        }
+
+        [Fact]
+        public void GreenSlideWithNoGreenSchemeIsEmpty()
+        {
+            Sql("UPDATE backoffice.schMarking SET schType = 'X' WHERE schType = 'G'");
+            try
+            {
+                var green = Deck(Post("103139", "5002", "A", "YOUR_SECRET_KEY")).Single(s => s[0] == "Category – Green Schemes");
+                Assert.DoesNotContain("Alpha Bluechip Fund - Growth", green);
+                Assert.Equal(new[] { "Total", "0.00", "0.00" }, green.SkipWhile(t => t != "Total").Take(3));
+            }
+            finally { Sql("UPDATE backoffice.schMarking SET schType = 'G' WHERE schType = 'X'"); }
         }
 
         [Fact]
@@ -147,11 +203,8 @@ namespace MintES.Tests
         [Fact]
         public void TraversalInBidIsRefusedAndWritesNothing()
         {
-            var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (!Directory.Exists(Path.Combine(dir.FullName, "src", "pptFiles")))
-                dir = dir.Parent;
             // pptFiles/ + "../" + "_5001.pptx" would land in src/.
-            string escaped = Path.Combine(dir.FullName, "src", "_5001.pptx");
+            string escaped = Path.Combine(PptFiles, "..", "_5001.pptx");
             Assert.Equal(("False", "Invalid file name."), Post("../", "5001", "F", "YOUR_SECRET_KEY"));
             Assert.False(File.Exists(escaped), escaped);
         }

@@ -6,14 +6,15 @@
 -- Requests: Bid 103139; appid 5001 (the group head) for the group deck; appid 5002 with
 -- appCategory "A" for one applicant's own deck.
 
--- Clients (every slide): head Alex Morgan (uid 1, appid 5001) with applicants Jamie (5002) and
--- Riley (5003) reporting to him. Group slides filter on the head's appid (fh.appid), category
--- "A" on the applicant's own (c.appid).
+-- Clients (every slide): head Alex Morgan (uid 1, appid 5001) with applicants Jamie (5002),
+-- Riley (5003) and Casey (5004, no holdings) reporting to him. Group slides filter on the head's
+-- appid (fh.appid), category "A" on the applicant's own (c.appid).
 INSERT INTO clients (uid, appid, bid, name) VALUES
   (1, 5001, 103139, 'Alex Morgan'),
   (2, 5002, 103139, 'Jamie Morgan'),
-  (3, 5003, 103139, 'Riley Morgan');
-INSERT INTO reportingHierarchies (level98, level100) VALUES (1, 2), (1, 3);
+  (3, 5003, 103139, 'Riley Morgan'),
+  (4, 5004, 103139, 'Casey Morgan');
+INSERT INTO reportingHierarchies (level98, level100) VALUES (1, 2), (1, 3), (1, 4);
 
 -- Value pyramid: 60th birthdays 120 (5001), 180 (5002) and 240 (5003) months away.
 INSERT INTO clientDetails (appid, dob) VALUES
