@@ -2,18 +2,9 @@ using System;
 using System.Data;
 using System.Linq;
 using System.Text;
-using System.Web.Configuration;
 using MySql.Data.MySqlClient;
 using Spire.Presentation;
-using System.IO;
-using System.Drawing;
-using System.ServiceModel;
-using System.ServiceModel.Channels;
-using System.Runtime;
-using System.Data.SqlClient;
 using Spire.Presentation.Drawing;
-using Path = System.IO.Path;
-using Spire.Presentation.Collections;
 
 
 

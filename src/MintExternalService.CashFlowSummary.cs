@@ -3,7 +3,6 @@ using System.Data;
 using System.Drawing;
 using System.Web.Hosting;
 using Spire.Presentation;
-using Spire.Presentation.Collections;
 using Spire.Presentation.Drawing;
 using MySql.Data.MySqlClient;
 

@@ -1,20 +1,9 @@
-using System.ServiceModel;
-using System.ServiceModel.Activation;
 using System.Text;
 using System.Data;
 using System.Data.SqlClient;
 using System.Configuration;
-using Spire.Presentation.Charts;
-using System.Drawing.Imaging;
-using System.Windows.Forms;
 using Spire.Presentation;
-using System.Web.Script.Serialization;
-using System.ServiceModel.Web;
-using System.Security.Principal;
-using System.Web;
 using MySql.Data.MySqlClient;
-using System.Security.Cryptography;
-using System.Security;
 
 namespace MintES
 {

@@ -1,18 +1,8 @@
 using System;
 using System.Data;
-using System.Data.SqlClient;
 using System.Drawing;
-using System.Linq;
-using System.Net.Mail;
-using System.Runtime.Serialization.Formatters.Binary;
-using System.ServiceModel.Activation;
-using System.ServiceModel.Configuration;
-using System.ServiceModel.Dispatcher;
-using System.Web.UI.WebControls;
 using MySql.Data.MySqlClient;
-using System.Security.Cryptography;
 using Spire.Presentation;
-using System.Security.Policy;
 
 namespace MintES
 {

@@ -1,14 +1,8 @@
 using System;
-using System.Linq;
-using System.ServiceModel;
 using System.Data;
 using MySql.Data.MySqlClient;
-using System.Net.Mail;
 using Spire.Presentation;
 using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Drawing.Imaging;
-using System.Web;
 using Spire.Presentation.Drawing;
 
 namespace MintES

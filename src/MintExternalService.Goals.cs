@@ -1,13 +1,6 @@
 using System;
 using System.Data;
-using System.Linq;
-using System.ServiceModel;
-using System.ServiceModel.Activation;
-using System.ServiceModel.Web;
-using System.Security.Cryptography;
 using MySql.Data.MySqlClient;
-using System.Data.Common;
-using System.Web;
 using System.Drawing;
 using Spire.Presentation;
 using Spire.Presentation.Drawing;

@@ -1,14 +1,6 @@
 using System;
-using System.Linq;
-using System.ServiceModel;
-using System.ServiceModel.Web;
-using MySql.Data;
-using System.Data.SqlClient;
 using System.Data;
 using MySql.Data.MySqlClient;
-using System.Web;
-using System.Web.Hosting;
-using System.Runtime.Serialization.Json;
 using Spire.Presentation;
 using Spire.Presentation.Drawing;
 using Spire.Presentation.Charts;

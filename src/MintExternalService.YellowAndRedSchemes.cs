@@ -1,18 +1,10 @@
 using System;
-using System.Linq;
-using System.ServiceModel;
 using System.Data.SqlClient;
 using System.Data;
 
 using System.Drawing;
 using Spire.Presentation;
-using Spire.Presentation.Charts;
-using Spire.Presentation.Charts.Properties;
-using Spire.Presentation.Charts.Entity;
-using Spire.Presentation.Charts.Data;
 using Spire.Presentation.Drawing;
-using System.Web;
-using System.Web.Configuration;
 
 
 using MySql.Data.MySqlClient;

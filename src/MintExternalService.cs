@@ -1,18 +1,10 @@
 using System;
-using System.Linq;
-using System.ServiceModel;
 using System.ServiceModel.Web;
 using System.Text;
 using System.IO;
-using System.ServiceModel.Description;
-using System.ServiceModel.Channels;
 using DataTable = System.Data.DataTable;
-using System.Data.OleDb;
-using System.Data.Sql;
 using System.Data.SqlClient;
 using System.Data;
-using System.Configuration;
-using System.Web.Configuration;
 using MySql.Data.MySqlClient;
 using Spire.Presentation;
 using System.Web.Hosting;
