@@ -71,11 +71,11 @@ namespace MintES
                         " as puchasecost,@marketTotal as marketvalue, @cagr as cagr,100.00 as share";
 
                 cmd = new MySqlCommand(xStr, mintCon);
-                cmd.Parameters.AddWithValue("@purchaseTotal", pptApplicantTotal.ToString());
-                cmd.Parameters.AddWithValue("@marketTotal", pptMarketvalueTotal.ToString());
+                cmd.Parameters.AddWithValue("@purchaseTotal", pptApplicantTotal);
+                cmd.Parameters.AddWithValue("@marketTotal", pptMarketvalueTotal);
                 // pptCAGR is not set in this method, so the totals row shows whatever value it
                 // already holds.
-                cmd.Parameters.AddWithValue("@cagr", pptCAGR.ToString());
+                cmd.Parameters.AddWithValue("@cagr", pptCAGR);
                 cmd.CommandTimeout = 0;
                 dataAdapter = new MySqlDataAdapter(cmd);
                 mintCon.Open();
@@ -90,7 +90,7 @@ namespace MintES
                 // Allocation is each applicant's cost over the summed cost, e.g. 250 of 1000 gives
                 // 25.00. A zero total makes this divide by zero, and with no rows the loop does
                 // not run.
-                row["share"] = Convert.ToDecimal(Convert.ToDecimal(row["puchasecost"]) * 100 / sumApplicantTotal).ToString("##.00");
+                row["share"] = (Convert.ToDecimal(row["puchasecost"]) * 100 / sumApplicantTotal).ToString("##.00");
 
 
                 // Serial numbers follow the row order returned by the query, starting at 1.

@@ -623,8 +623,7 @@ namespace MintES
             
             // Sort DataTable
             dt.DefaultView.Sort = "priority";
-            DataTable sortedDt = dt.DefaultView.ToTable();
-            return sortedDt;
+            return dt.DefaultView.ToTable();
         }
 
         /// <summary>

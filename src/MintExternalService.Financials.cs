@@ -25,12 +25,11 @@ namespace MintES
             string strAppid = "fh.appid=@appid ";
             if (appCategory == "A") strAppid = "c.appid=@appid ";
 
-            string strPPTCurrentValue = pptCurrentValue.ToString();
 
             // Each share is divided by pptCurrentValue, the portfolio's current value, not by the
             // sum of the three caps. So a large-cap total of 500000 against a current value of
             // 2000000 gives 25, and the three slices need not add to 100.
-            xStr = "select sum(largeCap)*100/"+ strPPTCurrentValue + " as LargeCap,sum(midCap)* 100 / "+ strPPTCurrentValue + " as MidCap,sum(smallCap)* 100 / "+ strPPTCurrentValue + " as SmallCap  FROM " +
+            xStr = "select sum(largeCap)*100/"+ pptCurrentValue + " as LargeCap,sum(midCap)* 100 / "+ pptCurrentValue + " as MidCap,sum(smallCap)* 100 / "+ pptCurrentValue + " as SmallCap  FROM " +
                                 "(" +
                                 "select(balanceUnits * nav * largeCap / 100) as largeCap" +
                                 ",(balanceUnits* nav * midCap / 100) as midCap " +
@@ -126,12 +125,11 @@ namespace MintES
             string strAppid = "fh.appid=@appid ";
             if (appCategory == "A") strAppid = "c.appid=@appid ";
 
-            string strPPTCurrentValue = pptCurrentValue.ToString();
 
             // Each holding's amount is the scheme value times its netAsset percent. The share uses
             // the portfolio value, so holding 40000 of 2000000 shows 2.00. Only the ten largest
             // are kept.
-            xStr = " select holdings, sum(Amount) as amount,sum(Amount) * 100 / "+ strPPTCurrentValue + " as per FROM(select holdings, (balanceUnits * nav * netAsset / 100) as Amount  from folios JOIN clients c"+
+            xStr = " select holdings, sum(Amount) as amount,sum(Amount) * 100 / "+ pptCurrentValue + " as per FROM(select holdings, (balanceUnits * nav * netAsset / 100) as Amount  from folios JOIN clients c"+
                                      " On folios.appid = c.appid join reportingHierarchies rh ON rh.level100 = c.uid   JOIN clients fh ON rh.level98 = fh.uid AND fh.appid JOIN schemes on schemes.schid = folios.schid "+
                                      " JOIN schemeHolding ON schemes.fsid = schemeHolding.fsid JOIN navLast ON folios.schid = navLast.schid WHERE folios.bid = 103139 AND "+ strAppid +")x "+
                                      " GROUP BY holdings order by 2 desc limit 10";
@@ -152,7 +150,6 @@ namespace MintES
             // Cells are indexed table[column, row], so table[3, 0] is the fourth header cell.
             ITable table = presentationSet1.Slides[s].Shapes.AppendTable(100, 120, columnWidths, rowHeights);
             table.StylePreset = TableStylePreset.NoStyleTableGrid;
-            int Cnt = dtAssets.Rows.Count;
             int y = 0;
 
             table[0, 0].TextFrame.Text = "SNo";
@@ -211,7 +208,7 @@ namespace MintES
                 // 2-2-3 pattern written. Under en-US 1234567.5 prints as 1,234,567.50.
                 table[2, i].TextFrame.Text = Convert.ToDouble(dr["per"]).ToString("##,##,##0.00") + "%";
                 // With no zero placeholder, an amount of 0 prints as an empty cell.
-                table[3, i].TextFrame.Text = Convert.ToDouble(dr["amount"]).ToString("##,##,###") + "";
+                table[3, i].TextFrame.Text = Convert.ToDouble(dr["amount"]).ToString("##,##,###");
                 // The totals cover only the listed holdings. totper is their share of the whole
                 // portfolio and can be well under 100.
                 totper = totper + Convert.ToDouble(dr["per"]);
@@ -259,7 +256,7 @@ namespace MintES
             table[0, i].TextFrame.Text = "";
             table[1, i].TextFrame.Text = "Total";
             table[2, i].TextFrame.Text = totper.ToString("##,##,##0.00") + "%";
-            table[3, i].TextFrame.Text = totVal.ToString("##,##,###") + "";
+            table[3, i].TextFrame.Text = totVal.ToString("##,##,###");
 
 
 
@@ -304,11 +301,10 @@ namespace MintES
             string strAppid = "fh.appid=@appid ";
             if (appCategory == "A") strAppid = "c.appid=@appid ";
 
-            string strPPTCurrentValue = pptCurrentValue.ToString();
 
             // Same pooling and divisor as the stock table, grouped by sectorRating. Each sector's
             // percent is of the whole portfolio.
-            xStr = " select sectorRating, sum(Amount) as amount,sum(Amount) * 100 / " + strPPTCurrentValue + " as per FROM(select sectorRating, (balanceUnits * nav * netAsset / 100) as Amount from folios JOIN clients c" +
+            xStr = " select sectorRating, sum(Amount) as amount,sum(Amount) * 100 / " + pptCurrentValue + " as per FROM(select sectorRating, (balanceUnits * nav * netAsset / 100) as Amount from folios JOIN clients c" +
                                      " On folios.appid = c.appid join reportingHierarchies rh ON rh.level100 = c.uid   JOIN clients fh ON rh.level98 = fh.uid AND fh.appid JOIN schemes on schemes.schid = folios.schid " +
                                      " JOIN schemeSectorRating ON schemes.fsid = schemeSectorRating.fsid JOIN navLast ON folios.schid = navLast.schid WHERE folios.bid = 103139 AND " + strAppid + ")x " +
                                      " GROUP BY sectorRating order by 2 desc limit 10";
@@ -428,10 +424,10 @@ namespace MintES
 
             foreach (DataRow dw in dtamc.Rows)
             {
-                dw["share"]= (Convert.ToDecimal((Convert.ToDecimal(dw["AUM"])* 100) / totaum)).ToString("##.00");
+                dw["share"]= (Convert.ToDecimal(dw["AUM"]) * 100 / totaum).ToString("##.00");
                 // The same percent is appended to the name, giving labels such as "X [75.00]". The
                 // rows are modified in place, so share must be computed from AUM before this line.
-                dw["name"] = dw["name"].ToString() + " [" + (Convert.ToDecimal((Convert.ToDecimal(dw["AUM"]) * 100) / totaum)).ToString("##.00") + "]";
+                dw["name"] = dw["name"].ToString() + " [" + (Convert.ToDecimal(dw["AUM"]) * 100 / totaum).ToString("##.00") + "]";
             }
 
             RectangleF rect = new RectangleF(40, 100, 900, 400);

@@ -112,9 +112,9 @@ namespace MintES
                 table[colCut, 0].FillFormat.FillType = FillFormatType.Solid;
                 table[colCut, 0].FillFormat.SolidColor.Color = ColorTranslator.FromHtml("#70ad47");
 
-                ((TextCharacterProperties)table[colCut, 0].TextFrame.TextRange).Fill.FillType = FillFormatType.Solid;
-                ((TextCharacterProperties)table[colCut, 0].TextFrame.TextRange).Fill.SolidColor.Color = Color.White;
-                ((TextCharacterProperties)table[colCut, 0].TextFrame.TextRange).FontHeight =12;
+                table[colCut, 0].TextFrame.TextRange.Fill.FillType = FillFormatType.Solid;
+                table[colCut, 0].TextFrame.TextRange.Fill.SolidColor.Color = Color.White;
+                table[colCut, 0].TextFrame.TextRange.FontHeight =12;
             }
             //Loop through the rows
 
@@ -139,7 +139,7 @@ namespace MintES
                         // the header. DBNull values come out as empty text.
                         table[cCount, rCount + 1].TextFrame.Text = dtTran.Rows[rCount][cCount].ToString();
                     }
-                    ((TextCharacterProperties)table[cCount, rCount + 1].TextFrame.Paragraphs[0].TextRanges[0]).LatinFont = new TextFont("Arial");
+                    table[cCount, rCount + 1].TextFrame.Paragraphs[0].TextRanges[0].LatinFont = new TextFont("Arial");
 
 
                     // Every data cell is left-aligned here. The pass below centres the
@@ -151,9 +151,9 @@ namespace MintES
                     table[cCount, rCount + 1].FillFormat.SolidColor.Color = ColorTranslator.FromHtml("#d5e3cf");
 
 
-                    ((TextCharacterProperties)table[cCount, rCount + 1].TextFrame.TextRange).Fill.FillType = FillFormatType.Solid;
-                    ((TextCharacterProperties)table[cCount, rCount + 1].TextFrame.TextRange).Fill.SolidColor.Color = Color.Black;
-                    ((TextCharacterProperties)table[cCount, rCount + 1].TextFrame.TextRange).FontHeight = 9;
+                    table[cCount, rCount + 1].TextFrame.TextRange.Fill.FillType = FillFormatType.Solid;
+                    table[cCount, rCount + 1].TextFrame.TextRange.Fill.SolidColor.Color = Color.Black;
+                    table[cCount, rCount + 1].TextFrame.TextRange.FontHeight = 9;
 
 
 
@@ -257,9 +257,9 @@ namespace MintES
                     table[colCut, 0].FillFormat.FillType = FillFormatType.Solid;
                     table[colCut, 0].FillFormat.SolidColor.Color = ColorTranslator.FromHtml("#70ad47");
 
-                    ((TextCharacterProperties)table[colCut, 0].TextFrame.TextRange).Fill.FillType = FillFormatType.Solid;
-                    ((TextCharacterProperties)table[colCut, 0].TextFrame.TextRange).Fill.SolidColor.Color = Color.White;
-                    ((TextCharacterProperties)table[colCut, 0].TextFrame.TextRange).FontHeight = 12;
+                    table[colCut, 0].TextFrame.TextRange.Fill.FillType = FillFormatType.Solid;
+                    table[colCut, 0].TextFrame.TextRange.Fill.SolidColor.Color = Color.White;
+                    table[colCut, 0].TextFrame.TextRange.FontHeight = 12;
                 }
                 //Loop through the rows
 
@@ -280,7 +280,7 @@ namespace MintES
                         {
                             table[cCount, rCount + 1].TextFrame.Text = dtTran.Rows[rCount][cCount].ToString();
                         }
-                        ((TextCharacterProperties)table[cCount, rCount + 1].TextFrame.Paragraphs[0].TextRanges[0]).LatinFont = new TextFont("Arial");
+                        table[cCount, rCount + 1].TextFrame.Paragraphs[0].TextRanges[0].LatinFont = new TextFont("Arial");
 
 
                         table[cCount, rCount + 1].TextFrame.Paragraphs[0].Alignment = TextAlignmentType.Left;
@@ -289,9 +289,9 @@ namespace MintES
                         table[cCount, rCount + 1].FillFormat.SolidColor.Color = ColorTranslator.FromHtml("#d5e3cf");
 
 
-                        ((TextCharacterProperties)table[cCount, rCount + 1].TextFrame.TextRange).Fill.FillType = FillFormatType.Solid;
-                        ((TextCharacterProperties)table[cCount, rCount + 1].TextFrame.TextRange).Fill.SolidColor.Color = Color.Black;
-                        ((TextCharacterProperties)table[cCount, rCount + 1].TextFrame.TextRange).FontHeight = 9;
+                        table[cCount, rCount + 1].TextFrame.TextRange.Fill.FillType = FillFormatType.Solid;
+                        table[cCount, rCount + 1].TextFrame.TextRange.Fill.SolidColor.Color = Color.Black;
+                        table[cCount, rCount + 1].TextFrame.TextRange.FontHeight = 9;
 
 
 
@@ -386,9 +386,9 @@ namespace MintES
                     table[colCut, 0].FillFormat.FillType = FillFormatType.Solid;
                     table[colCut, 0].FillFormat.SolidColor.Color = ColorTranslator.FromHtml("#70ad47");
 
-                    ((TextCharacterProperties)table[colCut, 0].TextFrame.TextRange).Fill.FillType = FillFormatType.Solid;
-                    ((TextCharacterProperties)table[colCut, 0].TextFrame.TextRange).Fill.SolidColor.Color = Color.White;
-                    ((TextCharacterProperties)table[colCut, 0].TextFrame.TextRange).FontHeight = 12;
+                    table[colCut, 0].TextFrame.TextRange.Fill.FillType = FillFormatType.Solid;
+                    table[colCut, 0].TextFrame.TextRange.Fill.SolidColor.Color = Color.White;
+                    table[colCut, 0].TextFrame.TextRange.FontHeight = 12;
                 }
                 //Loop through the rows
 
@@ -408,7 +408,7 @@ namespace MintES
                         {
                             table[cCount, rCount + 1].TextFrame.Text = dtTran.Rows[rCount][cCount].ToString();
                         }
-                        ((TextCharacterProperties)table[cCount, rCount + 1].TextFrame.Paragraphs[0].TextRanges[0]).LatinFont = new TextFont("Arial");
+                        table[cCount, rCount + 1].TextFrame.Paragraphs[0].TextRanges[0].LatinFont = new TextFont("Arial");
 
 
                         table[cCount, rCount + 1].TextFrame.Paragraphs[0].Alignment = TextAlignmentType.Left;
@@ -417,9 +417,9 @@ namespace MintES
                         table[cCount, rCount + 1].FillFormat.SolidColor.Color = ColorTranslator.FromHtml("#d5e3cf");
 
 
-                        ((TextCharacterProperties)table[cCount, rCount + 1].TextFrame.TextRange).Fill.FillType = FillFormatType.Solid;
-                        ((TextCharacterProperties)table[cCount, rCount + 1].TextFrame.TextRange).Fill.SolidColor.Color = Color.Black;
-                        ((TextCharacterProperties)table[cCount, rCount + 1].TextFrame.TextRange).FontHeight = 9;
+                        table[cCount, rCount + 1].TextFrame.TextRange.Fill.FillType = FillFormatType.Solid;
+                        table[cCount, rCount + 1].TextFrame.TextRange.Fill.SolidColor.Color = Color.Black;
+                        table[cCount, rCount + 1].TextFrame.TextRange.FontHeight = 9;
 
 
 
@@ -511,9 +511,9 @@ namespace MintES
                     table[colCut, 0].FillFormat.FillType = FillFormatType.Solid;
                     table[colCut, 0].FillFormat.SolidColor.Color = ColorTranslator.FromHtml("#70ad47");
 
-                    ((TextCharacterProperties)table[colCut, 0].TextFrame.TextRange).Fill.FillType = FillFormatType.Solid;
-                    ((TextCharacterProperties)table[colCut, 0].TextFrame.TextRange).Fill.SolidColor.Color = Color.White;
-                    ((TextCharacterProperties)table[colCut, 0].TextFrame.TextRange).FontHeight = 12;
+                    table[colCut, 0].TextFrame.TextRange.Fill.FillType = FillFormatType.Solid;
+                    table[colCut, 0].TextFrame.TextRange.Fill.SolidColor.Color = Color.White;
+                    table[colCut, 0].TextFrame.TextRange.FontHeight = 12;
                 }
                 //Loop through the rows
 
@@ -533,7 +533,7 @@ namespace MintES
                         {
                             table[cCount, rCount + 1].TextFrame.Text = dtTran.Rows[rCount][cCount].ToString();
                         }
-                        ((TextCharacterProperties)table[cCount, rCount + 1].TextFrame.Paragraphs[0].TextRanges[0]).LatinFont = new TextFont("Arial");
+                        table[cCount, rCount + 1].TextFrame.Paragraphs[0].TextRanges[0].LatinFont = new TextFont("Arial");
 
 
                         table[cCount, rCount + 1].TextFrame.Paragraphs[0].Alignment = TextAlignmentType.Left;
@@ -542,9 +542,9 @@ namespace MintES
                         table[cCount, rCount + 1].FillFormat.SolidColor.Color = ColorTranslator.FromHtml("#d5e3cf");
 
 
-                        ((TextCharacterProperties)table[cCount, rCount + 1].TextFrame.TextRange).Fill.FillType = FillFormatType.Solid;
-                        ((TextCharacterProperties)table[cCount, rCount + 1].TextFrame.TextRange).Fill.SolidColor.Color = Color.Black;
-                        ((TextCharacterProperties)table[cCount, rCount + 1].TextFrame.TextRange).FontHeight = 9;
+                        table[cCount, rCount + 1].TextFrame.TextRange.Fill.FillType = FillFormatType.Solid;
+                        table[cCount, rCount + 1].TextFrame.TextRange.Fill.SolidColor.Color = Color.Black;
+                        table[cCount, rCount + 1].TextFrame.TextRange.FontHeight = 9;
 
 
 

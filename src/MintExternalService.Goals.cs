@@ -237,8 +237,7 @@ namespace MintES
                     // A missing icon file makes Image.FromFile throw, which stops the whole
                     // section.
                     ImageFile = System.Web.Hosting.HostingEnvironment.MapPath(dtClient.Rows[j]["GoalPic"].ToString());
-                    IImageData tempImage1;
-                    using (Image goalIcon = Image.FromFile(ImageFile)) tempImage1 = presentationSet1.Images.Append(goalIcon);
+                    using (Image goalIcon = Image.FromFile(ImageFile)) presentationSet1.Images.Append(goalIcon);
                     // Even j starts a new row at the left (l 20, t +150); odd j goes to the right
                     // column at 515 on the same row. Tops on each slide are therefore 180, 330 and
                     // 480.
@@ -512,8 +511,7 @@ namespace MintES
                     for (; j < Math.Min(dtClient.Rows.Count, 12); j++)
                     {
                         ImageFile = System.Web.Hosting.HostingEnvironment.MapPath(dtClient.Rows[j]["GoalPic"].ToString());
-                        IImageData tempImage1;
-                        using (Image goalIcon = Image.FromFile(ImageFile)) tempImage1 = presentationSet1.Images.Append(goalIcon);
+                        using (Image goalIcon = Image.FromFile(ImageFile)) presentationSet1.Images.Append(goalIcon);
                         // j is still the overall goal index here. Parity alone picks the column,
                         // so the even/odd split keeps lining up with rows on each slide.
                         switch (j)
@@ -760,8 +758,7 @@ namespace MintES
                     for (; j < Math.Min(dtClient.Rows.Count, 18); j++)
                     {
                         ImageFile = System.Web.Hosting.HostingEnvironment.MapPath(dtClient.Rows[j]["GoalPic"].ToString());
-                        IImageData tempImage1;
-                        using (Image goalIcon = Image.FromFile(ImageFile)) tempImage1 = presentationSet1.Images.Append(goalIcon);
+                        using (Image goalIcon = Image.FromFile(ImageFile)) presentationSet1.Images.Append(goalIcon);
                         switch (j)
                         {
                             case 1:

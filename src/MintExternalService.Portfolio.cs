@@ -79,11 +79,6 @@ namespace MintES
             try { MySqlda1.Fill(tempDs); }
             finally { Con.Close(); }
 
-            string[,] NavData = { { "Date", "Net Investment", "Market Value" },
-                            { "01-Jan-2021", "25000", "25000" }, { "20-Jan-2021", "50000", "90000" }, {"30-Jan-2021", "70000", "100000" },
-                            { "01-Feb-2021", "100000", "130000" }, { "10-Feb-2021", "110000", "230000" }, { "28-Feb-2021", "150000", "230000" },
-                            { "01-Mar-2021", "200000", "250000" }, { "20-Mar-2021", "220000", "350000" }, { "30-Mar-2021", "240000", "450000" }
-            };
 
             chart.ChartData[0, 0].Value = "Dates";
             // The date query yields at most 50 sampled dates plus ToDate; UNION drops a duplicate
@@ -137,8 +132,8 @@ namespace MintES
             chart.ChartLegend.EntryTextProperties[1].FontHeight = 14;
             chart.ChartLegend.EntryTextProperties[1].LatinFont = new TextFont("Arial Unicode MS");
             chart.ChartLegend.Position = ChartLegendPositionType.Bottom;
-            chart.ChartLegend.Width = (float)(800);
-            chart.ChartLegend.Height = (float)(50);
+            chart.ChartLegend.Width = 800;
+            chart.ChartLegend.Height = 50;
             chart.PrimaryCategoryAxis.TextProperties.Paragraphs[0].DefaultCharacterProperties.FontHeight = 10f;
             chart.PrimaryValueAxis.TextProperties.Paragraphs[0].DefaultCharacterProperties.FontHeight = 10f;
             chart.Series[0].Line.FillType = FillFormatType.Solid;
@@ -161,7 +156,7 @@ namespace MintES
             // Here the totals always come from the last row, which equals ToDate whether or not
             // there are 51 rows.
             chart2.ChartData[0, 1].Value = "Net Investment [ Rs. " + Convert.ToDouble(tempDs.Tables[0].Rows[tempDs.Tables[0].Rows.Count - 1]["NetAmt"]).ToString("##,##,###") + " ]";
-            chart2.ChartData[0, 2].Value = "Market Value [ Rs. " + Convert.ToDouble(tempDs.Tables[0].Rows[tempDs.Tables[0].Rows.Count-1]["CurrVal"]).ToString("##,##,###") + " ]"; ;
+            chart2.ChartData[0, 2].Value = "Market Value [ Rs. " + Convert.ToDouble(tempDs.Tables[0].Rows[tempDs.Tables[0].Rows.Count-1]["CurrVal"]).ToString("##,##,###") + " ]";
             for (int r = 0; r < tempDs.Tables[0].Rows.Count; r++) {
                 chart2.ChartData[r + 1, 0].Value = tempDs.Tables[0].Rows[r]["tDate"].ToString();
                 chart2.ChartData[r + 1, 1].Value = Convert.ToDouble(tempDs.Tables[0].Rows[r]["NetAmt"]);
@@ -197,8 +192,8 @@ namespace MintES
             chart2.ChartLegend.EntryTextProperties[1].FontHeight = 14;
             chart2.ChartLegend.EntryTextProperties[1].LatinFont = new TextFont("Arial Unicode MS");
             chart2.ChartLegend.Position = ChartLegendPositionType.Bottom;
-            chart2.ChartLegend.Width = (float)(800);
-            chart2.ChartLegend.Height = (float)(50);
+            chart2.ChartLegend.Width = 800;
+            chart2.ChartLegend.Height = 50;
             chart2.PrimaryCategoryAxis.TextProperties.Paragraphs[0].DefaultCharacterProperties.FontHeight = 10f;
             chart2.PrimaryValueAxis.TextProperties.Paragraphs[0].DefaultCharacterProperties.FontHeight = 10f;
             chart2.Series[0].Line.FillType = FillFormatType.Solid;
@@ -213,18 +208,6 @@ namespace MintES
             DataTable dSum = new DataTable();
             presentationSet1.Slides.Append();
             HeaderFooterSet1(s, xHeading);
-
-            // This gives the first day of April of the current calendar year: for 15 Jul, month
-            // shifts back by 3 and day back by 14, giving 1 Apr. In January to March it moves
-            // forward to April of the same year; sDate1 and sDate2 are not used by the query.
-            DateTime dt1 = DateTime.Today;
-            dt1 = dt1.AddMonths((DateTime.Today.Month - 4 ) * -1);
-            dt1 = dt1.AddDays((DateTime.Today.Day - 1) * -1);
-            string sDate1 = dt1.ToString("yyyy-MM-dd");
-
-            dt1 = DateTime.Today;
-            dt1 = dt1.AddDays(-1);
-            string sDate2 = dt1.ToString("yyyy-MM-dd");
 
             DataSet tempDs = new DataSet();
             string clientIdStr = "fh.appid=@appid ";
@@ -265,7 +248,6 @@ namespace MintES
             double[] arrDtaRows = new double[] { 75, 75};
             ITable tbl = presentationSet1.Slides[s].Shapes.AppendTable(100f, 120f, arrColumns, arrDtaRows);
             tbl.StylePreset = TableStylePreset.None1;
-            int cnt = dtAssets.Rows.Count;
             tbl[0, 0].TextFrame.Text = "Investment value (₹)";
             tbl[1, 0].TextFrame.Text = "Market Value (₹)";
             tbl[2, 0].TextFrame.Text = "Gain" ;
@@ -293,7 +275,7 @@ namespace MintES
                 pptCAGR = Convert.ToDouble(tempDs.Tables[0].Rows[0]["cagr"]).ToString();
                 tbl[0, 1].TextFrame.Text = "(₹)" + Convert.ToDouble(tempDs.Tables[0].Rows[0]["puchasecost"]).ToString("##,##,###");
                 tbl[1, 1].TextFrame.Text = "(₹)" + Convert.ToDouble(tempDs.Tables[0].Rows[0]["marketvalue"]).ToString("##,##,###");  
-                tbl[2, 1].TextFrame.Text = "(₹)" + Convert.ToDouble(tempDs.Tables[0].Rows[0]["gain"]).ToString("##,##,###");  ;
+                tbl[2, 1].TextFrame.Text = "(₹)" + Convert.ToDouble(tempDs.Tables[0].Rows[0]["gain"]).ToString("##,##,###");
                 // CAGR keeps two decimals and a leading zero, unlike the amount cells, which show
                 // no zero digit for a zero amount.
                 tbl[3, 1].TextFrame.Text = Convert.ToDouble(tempDs.Tables[0].Rows[0]["cagr"]).ToString("##,##,##0.00") + "%";
@@ -309,8 +291,6 @@ namespace MintES
                 tbl[i, 0].TextFrame.TextRange.LatinFont = new TextFont("Arial Rounded MT Bold");
                 tbl[i, 1].TextFrame.TextRange.LatinFont = new TextFont("Arial Rounded MT Bold");
             }
-
-            return;
         }
 
         private void slideAssetPieChart(string xAppid, int s, string Heading) {
@@ -332,7 +312,6 @@ namespace MintES
             // The pie shares are percentages of the market value from the CAGR slide, not of the
             // sum of the four asset amounts, so shares may not total 100; a zero market value
             // makes every share infinite or NaN.
-            string xTotal = pptCurrentValue.ToString();
 
             // Each folio's holding is split across asset classes by the scheme's percent columns
             // and valued at the latest NAV.
@@ -360,25 +339,25 @@ namespace MintES
             DataRow dr = dtChart.NewRow();
             dr["Assets"] = "Equity";
             dr["Amount"] = dtTemp.Rows[0]["EquityAmt"].ToString();
-            dr["Share"] = Math.Round(Convert.ToDouble(dtTemp.Rows[0]["EquityAmt"]) * 100 / Convert.ToDouble(xTotal), 2) ;
+            dr["Share"] = Math.Round(Convert.ToDouble(dtTemp.Rows[0]["EquityAmt"]) * 100 / Convert.ToDouble(pptCurrentValue), 2) ;
             dtChart.Rows.Add(dr);
 
             dr = dtChart.NewRow();
             dr["Assets"] = "Debt";
             dr["Amount"] = dtTemp.Rows[0]["DebtAmt"].ToString();
-            dr["Share"] = Math.Round(Convert.ToDouble(dtTemp.Rows[0]["DebtAmt"]) * 100 / Convert.ToDouble(xTotal), 2);
+            dr["Share"] = Math.Round(Convert.ToDouble(dtTemp.Rows[0]["DebtAmt"]) * 100 / Convert.ToDouble(pptCurrentValue), 2);
             dtChart.Rows.Add(dr);
 
             dr = dtChart.NewRow();
             dr["Assets"] = "Gold";
             dr["Amount"] = dtTemp.Rows[0]["GoldAmt"].ToString();
-            dr["Share"] = Math.Round(Convert.ToDouble(dtTemp.Rows[0]["GoldAmt"]) * 100 / Convert.ToDouble(xTotal), 2);
+            dr["Share"] = Math.Round(Convert.ToDouble(dtTemp.Rows[0]["GoldAmt"]) * 100 / Convert.ToDouble(pptCurrentValue), 2);
             dtChart.Rows.Add(dr);
 
             dr = dtChart.NewRow();
             dr["Assets"] = "Other";
             dr["Amount"] = dtTemp.Rows[0]["OtherAmt"].ToString();
-            dr["Share"] = Math.Round(Convert.ToDouble(dtTemp.Rows[0]["OtherAmt"]) * 100 / Convert.ToDouble(xTotal), 2);
+            dr["Share"] = Math.Round(Convert.ToDouble(dtTemp.Rows[0]["OtherAmt"]) * 100 / Convert.ToDouble(pptCurrentValue), 2);
             dtChart.Rows.Add(dr);
 
             int xCnt = 0;

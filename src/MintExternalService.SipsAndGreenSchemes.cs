@@ -230,7 +230,7 @@ namespace MintES
                 // Allocation is scheme cost as a percent of the applicant total, rounded to two
                 // decimals through the string format. For example, 25000 of 200000 gives "12.50".
                 // With "##.00", a value under 1 has no leading zero, e.g. ".50".
-                dr["share"] = System.Convert.ToDouble(System.Convert.ToDouble(dr["PurchaseCost"]) * 100 / appTotal).ToString("##.00");
+                dr["share"] = (System.Convert.ToDouble(dr["PurchaseCost"]) * 100 / appTotal).ToString("##.00");
                 pCost = pCost + System.Convert.ToDouble(dr["PurchaseCost"]);
                 mValue = mValue + System.Convert.ToDouble(dr["marketvalue"]);
                 // The footer shares add up these rounded values, so they may not reach exactly

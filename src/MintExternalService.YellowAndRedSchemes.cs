@@ -127,7 +127,7 @@ namespace MintES
                 // pptApplicantTotal, not of this slide's total. For example, 2500 out of 10000
                 // gives "25.00". It is stored as text rounded to two places and read back on the
                 // next line, so totalShare adds up the rounded figures.
-                dr["share"] = Convert.ToDouble(Convert.ToDouble(dr["PurchaseCost"]) * 100 / totalAmount).ToString("##.00");
+                dr["share"] = (Convert.ToDouble(dr["PurchaseCost"]) * 100 / totalAmount).ToString("##.00");
 
                 totalInv = totalInv + Convert.ToDouble(dr["PurchaseCost"]);
                 totalCurr = totalCurr + Convert.ToDouble(dr["marketvalue"]);
@@ -358,7 +358,7 @@ namespace MintES
             {
                 // Share is cost as a percentage of the applicant's overall total, rounded to two
                 // places before it is added to totalShare.
-                dr["share"] = Convert.ToDouble(Convert.ToDouble(dr["PurchaseCost"]) * 100 / totalAmount).ToString("##.00");
+                dr["share"] = (Convert.ToDouble(dr["PurchaseCost"]) * 100 / totalAmount).ToString("##.00");
 
                 totalInv = totalInv + Convert.ToDouble(dr["PurchaseCost"]);
                 totalCurr = totalCurr + Convert.ToDouble(dr["marketvalue"]);

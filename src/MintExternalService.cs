@@ -51,7 +51,7 @@ namespace MintES
                 }
                 catch (Exception ex)
                 {
-                    string xattach = "{\"Status\":\"False\",\"ServiceMSG\":\"" + System.Web.HttpUtility.JavaScriptStringEncode(ex.Message.ToString()) + "\"}";
+                    string xattach = "{\"Status\":\"False\",\"ServiceMSG\":\"" + System.Web.HttpUtility.JavaScriptStringEncode(ex.Message) + "\"}";
 
                     WebOperationContext.Current.OutgoingResponse.ContentType = "text/json";
                     return new MemoryStream(Encoding.UTF8.GetBytes(xattach));
@@ -151,7 +151,7 @@ namespace MintES
             slideDisclaimer(nSlideNo, asOnDate, "Disclaimer");
             nSlideNo++;
 
-            path = System.IO.Path.Combine(HostingEnvironment.MapPath("~/pptFiles/"), "");
+            path = HostingEnvironment.MapPath("~/pptFiles/");
             FileName = path + Bid + "_" + xAppid + ".pptx";
 
             string basePath = System.IO.Path.GetFullPath(path);
@@ -242,7 +242,7 @@ namespace MintES
                 DateTime dt = Convert.ToDateTime(dsNew.Tables[0].Rows[0]["dob"]);
                 // The count runs to the client's 60th birthday.
                 dt = dt.AddYears(60);
-                idays = Convert.ToInt32(dt.Subtract(DateTime.Today).Days);
+                idays = dt.Subtract(DateTime.Today).Days;
 
                 // Each month counts as 30.4375 days, which is 365.25 / 12. For example, 3652 days
                 // gives 120 months. A 60th birthday that is today or already past gives zero or
@@ -362,8 +362,6 @@ namespace MintES
 
             //Set Style PrebuildIn
             table.StylePreset = TableStylePreset.None;
-
-            int xRows = dtAssets.Rows.Count;
 
             // Setting Table Column and Rows Title
             table[0, 0].TextFrame.Text = "";
