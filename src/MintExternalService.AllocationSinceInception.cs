@@ -20,18 +20,16 @@ namespace MintES
 
 
         {
-            string exlcodepath = "";
+            string exlcon = "";
             string schcode = "";
-            string xirrAustere = "";
-            string equityxirrEQ = "", hybridxirrEQ = "", debtxirrEQ = "";
-            double tolratEQ = 0.0001;
-            int iterationEQ = 100;
-            string corpus_backup_date;
+            string totalXirr = "";
+            string equityXirr = "", hybridXirr = "", debtXirr = "";
+            string yesterday;
             double tolrat = 0.0001; int iteration = 100;
 
             int xnEQ = 0, xnHY = 0;
 
-            double hybridxirrHYBRID = 0;
+            double xirrHybrid = 0;
             int xn = 0;
 
             schcode = " ";
@@ -44,10 +42,10 @@ namespace MintES
 
             // Yesterday's date is built in the same dd-MM-yyyy form, so it can be compared as a
             // string with cdate.
-            corpus_backup_date = DateTime.Today.AddDays(-1).Day.ToString().PadLeft(2, '0') + "-" + DateTime.Today.AddDays(-1).Month.ToString().PadLeft(2, '0') + "-" + DateTime.Today.AddDays(-1).Year.ToString();
+            yesterday = DateTime.Today.AddDays(-1).Day.ToString().PadLeft(2, '0') + "-" + DateTime.Today.AddDays(-1).Month.ToString().PadLeft(2, '0') + "-" + DateTime.Today.AddDays(-1).Year.ToString();
 
-            if (cdate != string.Concat(corpus_backup_date))
-                exlcodepath = "(select t.exlcode,t.navdate,t.nav from navexlc t,(select distinct fcode,scode from purchase WITH (NOLOCK)   " +
+            if (cdate != yesterday)
+                exlcon = "(select t.exlcode,t.navdate,t.nav from navexlc t,(select distinct fcode,scode from purchase WITH (NOLOCK)   " +
                           "where    bid='" + xBid + "' " +
  "and  cid in (select right(userid,8) from login WITH (NOLOCK)   where  (grp_lead='" + xBid + xCid + "' or userid='" + xBid + xCid + "')) " +
                           ") p,schmst s  where s.exlcode=t.exlcode and p.fcode=s.fcode and p.scode = s.scode and  " +
@@ -56,7 +54,7 @@ namespace MintES
                           ") p,schmst s  where s.exlcode=t.exlcode and p.fcode=s.fcode and p.scode = s.scode and   navexlc.exlcode=t.exlcode " +
                           "and navdate<='" + toDate + "' )  )";
             else
-                exlcodepath = " navexl ";
+                exlcon = " navexl ";
 
             // Every branch of this UNION is an aggregate with no GROUP BY, so each returns exactly
             // one row even when it matches nothing. The result therefore always has seven rows,
@@ -83,7 +81,7 @@ namespace MintES
             "select t.fcode,t.scode,foliono,CurrAmt=case when n.nav=0 then dbo.fsfcost(@bid,t.fcode,t.scode,t.foliono) else sum(units)*n.nav end from   " +
             "(select fcode,scode,foliono,units=isnull(units,0) from Purchase   WITH (NOLOCK)   where  bid=@bid and cid in (select right(userid,8) from login WITH (NOLOCK)   where  (grp_lead=@grp or userid=@grp) ) " + schcode + " " +
             "union all    select  fcode,scode,foliono,units=isnull(units,0)*-1 from sell WITH (NOLOCK)   where  bid=@bid and cid in   (select right(userid,8) from login WITH (NOLOCK)   where  (grp_lead=@grp or userid=@grp)) " + schcode + " " +
-            ")t, " + exlcodepath + " n,schmst s WITH (NOLOCK)   where  s.fcode=t.fcode and s.scode=t.scode and s.exlcode=n.exlcode    group by t.fcode,t.scode,foliono,n.nav  having sum(units)>0 )x,schmst s where x.fcode=s.fcode and x.scode=s.scode   ) zz order by ord  ";
+            ")t, " + exlcon + " n,schmst s WITH (NOLOCK)   where  s.fcode=t.fcode and s.scode=t.scode and s.exlcode=n.exlcode    group by t.fcode,t.scode,foliono,n.nav  having sum(units)>0 )x,schmst s where x.fcode=s.fcode and x.scode=s.scode   ) zz order by ord  ";
 
 
 
@@ -150,14 +148,14 @@ namespace MintES
 
 
             double xirrDebt = 0;
-            double xirrLumpsum = 0;
+            double xirrTotal = 0;
 
 
             // When Opening, Purchase and Switch In add up to 0, the class has nothing invested.
             // The XIRR step is skipped and a fixed "0.00" is reported instead.
             if (Convert.ToDouble(ds.Tables[0].Rows[0]["EQUITY"]) + Convert.ToDouble(ds.Tables[0].Rows[1]["EQUITY"]) + Convert.ToDouble(ds.Tables[0].Rows[2]["EQUITY"]) == 0)
             {
-                equityxirrEQ = "0.00";
+                equityXirr = "0.00";
             }
             else
             {
@@ -207,11 +205,11 @@ namespace MintES
                 for (int i = 0; i < amount3.Length; i++)
                 { cf3[i] = new Xirr.CashFlow(amount3[i], navdt3[i]); }
 
-                var rt3 = Xirr.Algorithms.CalculateXIRR(cf3, tolratEQ, iterationEQ);
+                var rt3 = Xirr.Algorithms.CalculateXIRR(cf3, tolrat, iteration);
 
                 // The rate is rounded to 4 places before scaling to percent. For example, 0.12345
                 // becomes 0.1235, which becomes 12.35.
-                equityxirrEQ = Math.Round(rt3.Value, 4) * 100 + "";
+                equityXirr = Math.Round(rt3.Value, 4) * 100 + "";
 
                 // This branch only runs when Opening + Purchase + Switch In is not 0. So the
                 // fallback value applies only when there are no cash-flow rows and that sum is
@@ -219,11 +217,11 @@ namespace MintES
                 if (ds3.Tables[0].Rows.Count > 0
                     || (Convert.ToDouble(ds.Tables[0].Rows[0]["EQUITY"]) + Convert.ToDouble(ds.Tables[0].Rows[1]["EQUITY"]) + Convert.ToDouble(ds.Tables[0].Rows[2]["EQUITY"])) > 0)
                 {
-                    equityxirrEQ = equityxirrEQ + "";
+                    equityXirr = equityXirr + "";
                 }
                 else
                 {
-                    equityxirrEQ = "0.0";
+                    equityXirr = "0.0";
                 }
 
 
@@ -232,7 +230,7 @@ namespace MintES
 
             if (Convert.ToDouble(ds.Tables[0].Rows[0]["HYBRID"]) + Convert.ToDouble(ds.Tables[0].Rows[1]["HYBRID"]) + Convert.ToDouble(ds.Tables[0].Rows[2]["HYBRID"]) == 0)
             {
-                hybridxirrEQ = "0.00";
+                hybridXirr = "0.00";
             }
             else
             {
@@ -276,18 +274,18 @@ namespace MintES
                 for (int i = 0; i < amountHY.Length; i++)
                 { cf3[i] = new Xirr.CashFlow(amountHY[i], navdtHY[i]); }
 
-                var rt3 = Xirr.Algorithms.CalculateXIRR(cf3, tolratEQ, iterationEQ);
+                var rt3 = Xirr.Algorithms.CalculateXIRR(cf3, tolrat, iteration);
 
-                hybridxirrHYBRID = Math.Round(rt3.Value, 4) * 100d;
+                xirrHybrid = Math.Round(rt3.Value, 4) * 100d;
 
                 if (ds3.Tables[0].Rows.Count > 0
                     || (Convert.ToDouble(ds.Tables[0].Rows[0]["HYBRID"]) + Convert.ToDouble(ds.Tables[0].Rows[1]["HYBRID"]) + Convert.ToDouble(ds.Tables[0].Rows[2]["HYBRID"])) > 0)
                 {
-                    hybridxirrEQ = hybridxirrHYBRID + "";
+                    hybridXirr = xirrHybrid + "";
                 }
                 else
                 {
-                    hybridxirrEQ = "0.00";
+                    hybridXirr = "0.00";
                 }
 
             }
@@ -296,7 +294,7 @@ namespace MintES
             // also reports "0.00".
             if (Convert.ToDouble(ds.Tables[0].Rows[0]["DEBT"]) + Convert.ToDouble(ds.Tables[0].Rows[1]["DEBT"]) + Convert.ToDouble(ds.Tables[0].Rows[2]["DEBT"]) == 0)
             {
-                debtxirrEQ = "0.0";
+                debtXirr = "0.0";
             }
             else
             {
@@ -339,18 +337,18 @@ namespace MintES
                 for (int i = 0; i < amount5.Length; i++)
                 { cf5[i] = new Xirr.CashFlow(amount5[i], navdt5[i]); }
 
-                var rt5 = Xirr.Algorithms.CalculateXIRR(cf5, tolratEQ, iterationEQ);
+                var rt5 = Xirr.Algorithms.CalculateXIRR(cf5, tolrat, iteration);
 
                 xirrDebt = Math.Round(rt5.Value, 4) * 100d;
 
                 if (ds5.Tables[0].Rows.Count > 0
                     || (Convert.ToDouble(ds.Tables[0].Rows[0]["DEBT"]) + Convert.ToDouble(ds.Tables[0].Rows[1]["DEBT"]) + Convert.ToDouble(ds.Tables[0].Rows[2]["DEBT"])) > 0)
                 {
-                    debtxirrEQ = xirrDebt + "";
+                    debtXirr = xirrDebt + "";
                 }
                 else
                 {
-                    debtxirrEQ = "0.00";
+                    debtXirr = "0.00";
                 }
 
             }
@@ -398,8 +396,8 @@ namespace MintES
 
             var rt = Xirr.Algorithms.CalculateXIRR(cf, tolrat, iteration);
 
-            xirrLumpsum = Math.Round(rt.Value, 4) * 100d;
-            xirrAustere = xirrLumpsum + "";
+            xirrTotal = Math.Round(rt.Value, 4) * 100d;
+            totalXirr = xirrTotal + "";
 
 
             // add xirr to data record
@@ -408,10 +406,10 @@ namespace MintES
             // percent values, or the fixed zero or blank values set above.
             drXIRR["ord"] = "10";
             drXIRR["Head"] = "XIRR Return(%) :";
-            drXIRR["EQUITY"] = equityxirrEQ;
-            drXIRR["HYBRID"] = hybridxirrEQ;
-            drXIRR["DEBT"] = debtxirrEQ;
-            drXIRR["TOTAL"] = xirrAustere;
+            drXIRR["EQUITY"] = equityXirr;
+            drXIRR["HYBRID"] = hybridXirr;
+            drXIRR["DEBT"] = debtXirr;
+            drXIRR["TOTAL"] = totalXirr;
             // Insert at index 9
             ds.Tables[0].Rows.InsertAt(drXIRR, 9);
 

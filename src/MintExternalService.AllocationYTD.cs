@@ -21,19 +21,19 @@ namespace MintES
             string fcodecon;
             string eqty = ""; string hybrid = "";
             string debt = "";
-            string tota = "";
+            string total = "";
             fcodecon = " ";
             // toDate must be at least 10 characters, with day at 0-1, month at 3-4 and year at
             // 6-9. A shorter value throws ArgumentOutOfRangeException. The separator is normalised
-            // to '-' so it can be compared with z1.
-            string z = toDate.Substring(0, 2) + "-" + toDate.Substring(3, 2) + "-" + toDate.Substring(6, 4);          
-            // This is yesterday as dd-MM-yyyy. For example, if today is 05-03-2024, z1 is
+            // to '-' so it can be compared with yesterday.
+            string cdate = toDate.Substring(0, 2) + "-" + toDate.Substring(3, 2) + "-" + toDate.Substring(6, 4);          
+            // This is yesterday as dd-MM-yyyy. For example, if today is 05-03-2024, yesterday is
             // 04-03-2024.
-            string z1 = String.Concat (DateTime.Today.AddDays (-1).Day.ToString().PadLeft(2,'0'),"-", DateTime.Today.AddDays(-1).Month.ToString().PadLeft(2,'0'), "-", DateTime.Today.AddDays(-1).Year.ToString());
+            string yesterday = String.Concat (DateTime.Today.AddDays (-1).Day.ToString().PadLeft(2,'0'),"-", DateTime.Today.AddDays(-1).Month.ToString().PadLeft(2,'0'), "-", DateTime.Today.AddDays(-1).Year.ToString());
             // If toDate is not yesterday, the closing balance is valued at each scheme's latest
             // navexlc NAV on or before toDate. If it is yesterday, the navexl table is used as it
             // stands.
-            if (z != z1)
+            if (cdate != yesterday)
             exlcon= " (select t.exlcode,t.navdate,t.nav from navexlc t,(select distinct fcode,scode from purchase WITH (NOLOCK) "
                            + " where " + "   bid=@bid" + " and  cid in (select right(userid,8) from login WITH (NOLOCK) "
                            + " where  (grp_lead=@bidcid or userid=@bidcid)) " + ") p,schmst s "
@@ -353,7 +353,7 @@ namespace MintES
 
             var x1 = Xirr.Algorithms.CalculateXIRR(cf10, eps, imax);
             xirr = Math.Round(x1.Value, 4) * 100;
-            tota = xirr.ToString();
+            total = xirr.ToString();
             // The XIRR row holds the formatted rate strings. It is inserted at position 9, after
             // Net Gain, so the table ends with ord 1 to 10 in order.
             DataRow dr11 = ds.Tables[0].NewRow();
@@ -363,7 +363,7 @@ namespace MintES
             dr11["EQUITY"] = eqty;
             dr11["HYBRID"] = hybrid;
             dr11["DEBT"] = debt;
-            dr11["TOTAL"] = tota;
+            dr11["TOTAL"] = total;
             ds.Tables[0].Rows.InsertAt(dr11, 9);
             
 
