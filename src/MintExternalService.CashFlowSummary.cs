@@ -25,45 +25,45 @@ namespace MintES
 
             // Three fixed text boxes stacked at y 150, 300 and 400, each 900 wide and 100 high.
             // Long text may overflow the box height.
-            IAutoShape pst7 = presentationSet1.Slides[s].Shapes.AppendShape(ShapeType.Rectangle, new RectangleF(20, 150, 900, 100));
+            IAutoShape shape = presentationSet1.Slides[s].Shapes.AppendShape(ShapeType.Rectangle, new RectangleF(20, 150, 900, 100));
             // Alignment is set both before and after the text. Setting Text can replace the
             // paragraphs, so the setting after the text is the one that holds.
-            pst7.TextFrame.Paragraphs[0].Alignment = TextAlignmentType.Left;
-            pst7.Fill.FillType = FillFormatType.None;
-            pst7.Line.FillType = FillFormatType.None;
-            pst7.TextFrame.Text = "Risk factors: Mutual funds, like securities investments, are subject to market and other risks and there can be no assurance that the Schemes' objectives will be achieved. As with any investment in securities, the NAV of Units issued under the Schemes can go up or down depending on the factors and forces affecting capital markets. The NAV of the Schemes' Units may be affected by changes in the general level of interest rates. The past performance of the mutual funds managed by the Sponsors and their affiliates/associates is not necessarily indicative of the future performance of the Schemes. Investors in the Schemes are not being offered a guaranteed or assured rate of return The liquidity of the Scheme's investments may be restricted by trading volumes, settlement periods and transfer procedures. In the event of an inordinately large number of redemption requests or of a restructuring of either of the Scheme's portfolios, the time taken by the Fund for redemption of Units may become significant. Please see 'Risk Factors and Special Considerations' and 'Right to Limit Redemptions' in the Offer Documents. The liquidity & valuation of the Schemes' investments due to its holdings of unlisted securities may be affected if they have to be sold prior to their target da.\u00A0 Consequently, the NAV of the Scheme is linked to the equity performance of such companies and may be more volatile than a more diversified portfolio of equities. Please refer to the Standard Offer Documents of the relevant scheme before investing. ";
+            shape.TextFrame.Paragraphs[0].Alignment = TextAlignmentType.Left;
+            shape.Fill.FillType = FillFormatType.None;
+            shape.Line.FillType = FillFormatType.None;
+            shape.TextFrame.Text = "Risk factors: Mutual funds, like securities investments, are subject to market and other risks and there can be no assurance that the Schemes' objectives will be achieved. As with any investment in securities, the NAV of Units issued under the Schemes can go up or down depending on the factors and forces affecting capital markets. The NAV of the Schemes' Units may be affected by changes in the general level of interest rates. The past performance of the mutual funds managed by the Sponsors and their affiliates/associates is not necessarily indicative of the future performance of the Schemes. Investors in the Schemes are not being offered a guaranteed or assured rate of return The liquidity of the Scheme's investments may be restricted by trading volumes, settlement periods and transfer procedures. In the event of an inordinately large number of redemption requests or of a restructuring of either of the Scheme's portfolios, the time taken by the Fund for redemption of Units may become significant. Please see 'Risk Factors and Special Considerations' and 'Right to Limit Redemptions' in the Offer Documents. The liquidity & valuation of the Schemes' investments due to its holdings of unlisted securities may be affected if they have to be sold prior to their target da.\u00A0 Consequently, the NAV of the Scheme is linked to the equity performance of such companies and may be more volatile than a more diversified portfolio of equities. Please refer to the Standard Offer Documents of the relevant scheme before investing. ";
             // The shape fill type is None, so this colour has no visible effect. The text colour
             // is set separately on the TextRange.
-            pst7.Fill.SolidColor.Color = Color.Black;
-            pst7.TextFrame.TextRange.LatinFont = new TextFont("Arial");
-            pst7.TextFrame.TextRange.FontHeight = 12;
-            pst7.TextFrame.TextRange.Fill.FillType = FillFormatType.Solid;
-            pst7.TextFrame.TextRange.Fill.SolidColor.Color = Color.Black;
-            pst7.TextFrame.Paragraphs[0].Alignment = TextAlignmentType.Left;
+            shape.Fill.SolidColor.Color = Color.Black;
+            shape.TextFrame.TextRange.LatinFont = new TextFont("Arial");
+            shape.TextFrame.TextRange.FontHeight = 12;
+            shape.TextFrame.TextRange.Fill.FillType = FillFormatType.Solid;
+            shape.TextFrame.TextRange.Fill.SolidColor.Color = Color.Black;
+            shape.TextFrame.Paragraphs[0].Alignment = TextAlignmentType.Left;
 
-            pst7 = presentationSet1.Slides[s].Shapes.AppendShape(ShapeType.Rectangle, new RectangleF(20, 300, 900, 100));
-            pst7.TextFrame.Paragraphs[0].Alignment = TextAlignmentType.Left;
-            pst7.Fill.FillType = FillFormatType.None;
-            pst7.Line.FillType = FillFormatType.None;
-            pst7.TextFrame.Text = "This material is for your private information alone. The information herein has been obtained from various sources and there is no guarantee of its accuracy or completeness. The information or any opinion expressed here is not authorized for use as an offer for sale or a solicitation of an offer to buy Units of the Fund. No part of this material may be copied or duplicated in any form by any, means or redistributed. Investments in Mutual Funds inherently involve risks. Please seek financial advice regarding the appropriateness of investing in any securities or investment strategies discussed or recommended here as statements regarding future prospects may not be realized. Statements and other information herein are as dated and are subject to change.";
-            pst7.Fill.SolidColor.Color = Color.Black;
-            pst7.TextFrame.TextRange.LatinFont = new TextFont("Arial");
-            pst7.TextFrame.TextRange.FontHeight = 12;
-            pst7.TextFrame.TextRange.Fill.FillType = FillFormatType.Solid;
-            pst7.TextFrame.TextRange.Fill.SolidColor.Color = Color.Black;
-            pst7.TextFrame.Paragraphs[0].Alignment = TextAlignmentType.Left;
+            shape = presentationSet1.Slides[s].Shapes.AppendShape(ShapeType.Rectangle, new RectangleF(20, 300, 900, 100));
+            shape.TextFrame.Paragraphs[0].Alignment = TextAlignmentType.Left;
+            shape.Fill.FillType = FillFormatType.None;
+            shape.Line.FillType = FillFormatType.None;
+            shape.TextFrame.Text = "This material is for your private information alone. The information herein has been obtained from various sources and there is no guarantee of its accuracy or completeness. The information or any opinion expressed here is not authorized for use as an offer for sale or a solicitation of an offer to buy Units of the Fund. No part of this material may be copied or duplicated in any form by any, means or redistributed. Investments in Mutual Funds inherently involve risks. Please seek financial advice regarding the appropriateness of investing in any securities or investment strategies discussed or recommended here as statements regarding future prospects may not be realized. Statements and other information herein are as dated and are subject to change.";
+            shape.Fill.SolidColor.Color = Color.Black;
+            shape.TextFrame.TextRange.LatinFont = new TextFont("Arial");
+            shape.TextFrame.TextRange.FontHeight = 12;
+            shape.TextFrame.TextRange.Fill.FillType = FillFormatType.Solid;
+            shape.TextFrame.TextRange.Fill.SolidColor.Color = Color.Black;
+            shape.TextFrame.Paragraphs[0].Alignment = TextAlignmentType.Left;
 
-            pst7 = presentationSet1.Slides[s].Shapes.AppendShape(ShapeType.Rectangle, new RectangleF(20, 400, 900, 100));
-            pst7.TextFrame.Paragraphs[0].Alignment = TextAlignmentType.Left;
-            pst7.Fill.FillType = FillFormatType.None;
-            pst7.Line.FillType = FillFormatType.None;
-            pst7.TextFrame.Text = "This communication is confidential and intended solely for the addressee. Any non-addressee must not read, use, disclose or disseminate the same and should inform the sender of its receipt.E-mail is an informal method of communication and is subject to possible data corruption or transmission interference/error.Melvirix Investment is unable to exercise control over the contents of transmissions via the Internet and hereby excludes any liability for the quality, completeness or accuracy of any such contents and its transmission, reception, storage or reliance or use.We do not guarantee the security of any information electronically transmitted and are not liable for the proper and complete transmission of the information contained in this communication, nor for any delay in -its receipt. The use of email for any illegal purpose or for any purpose other than as permitted by us is strictly prohibited and such use may result in disciplinary and legal action.";
-            pst7.Fill.SolidColor.Color = Color.Black;
-            pst7.TextFrame.TextRange.LatinFont = new TextFont("Arial");
-            pst7.TextFrame.TextRange.FontHeight = 12;
-            pst7.TextFrame.TextRange.Fill.FillType = FillFormatType.Solid;
-            pst7.TextFrame.TextRange.Fill.SolidColor.Color = Color.Black;
-            pst7.TextFrame.Paragraphs[0].Alignment = TextAlignmentType.Left;
+            shape = presentationSet1.Slides[s].Shapes.AppendShape(ShapeType.Rectangle, new RectangleF(20, 400, 900, 100));
+            shape.TextFrame.Paragraphs[0].Alignment = TextAlignmentType.Left;
+            shape.Fill.FillType = FillFormatType.None;
+            shape.Line.FillType = FillFormatType.None;
+            shape.TextFrame.Text = "This communication is confidential and intended solely for the addressee. Any non-addressee must not read, use, disclose or disseminate the same and should inform the sender of its receipt.E-mail is an informal method of communication and is subject to possible data corruption or transmission interference/error.Melvirix Investment is unable to exercise control over the contents of transmissions via the Internet and hereby excludes any liability for the quality, completeness or accuracy of any such contents and its transmission, reception, storage or reliance or use.We do not guarantee the security of any information electronically transmitted and are not liable for the proper and complete transmission of the information contained in this communication, nor for any delay in -its receipt. The use of email for any illegal purpose or for any purpose other than as permitted by us is strictly prohibited and such use may result in disciplinary and legal action.";
+            shape.Fill.SolidColor.Color = Color.Black;
+            shape.TextFrame.TextRange.LatinFont = new TextFont("Arial");
+            shape.TextFrame.TextRange.FontHeight = 12;
+            shape.TextFrame.TextRange.Fill.FillType = FillFormatType.Solid;
+            shape.TextFrame.TextRange.Fill.SolidColor.Color = Color.Black;
+            shape.TextFrame.Paragraphs[0].Alignment = TextAlignmentType.Left;
         }
 
         private void AddCashFlowParameters(MySqlDataAdapter adapter, string xAppid, string fromDate, string toDate)
@@ -645,27 +645,27 @@ namespace MintES
             presentationSet1.Slides[s].SlideBackground.Fill.PictureFill.Picture.EmbedImage = image as IImageData;
 
             // Title
-            IAutoShape pst1 = presentationSet1.Slides[s].Shapes.AppendShape(ShapeType.Rectangle, new RectangleF(0, 15, 450, 30));
-            pst1.TextFrame.Paragraphs[0].Alignment = TextAlignmentType.Left;
-            pst1.Fill.FillType = FillFormatType.None;
-            pst1.Line.FillType = FillFormatType.None;
-            pst1.TextFrame.Text = Heading;
-            pst1.Fill.SolidColor.Color = Color.Black;
-            pst1.TextFrame.TextRange.LatinFont = new TextFont("Arial");
-            pst1.TextFrame.TextRange.Fill.FillType = FillFormatType.Solid;
-            pst1.TextFrame.TextRange.Fill.SolidColor.Color = Color.Black;
+            IAutoShape headingShape = presentationSet1.Slides[s].Shapes.AppendShape(ShapeType.Rectangle, new RectangleF(0, 15, 450, 30));
+            headingShape.TextFrame.Paragraphs[0].Alignment = TextAlignmentType.Left;
+            headingShape.Fill.FillType = FillFormatType.None;
+            headingShape.Line.FillType = FillFormatType.None;
+            headingShape.TextFrame.Text = Heading;
+            headingShape.Fill.SolidColor.Color = Color.Black;
+            headingShape.TextFrame.TextRange.LatinFont = new TextFont("Arial");
+            headingShape.TextFrame.TextRange.Fill.FillType = FillFormatType.Solid;
+            headingShape.TextFrame.TextRange.Fill.SolidColor.Color = Color.Black;
             // Footer
-            IAutoShape pst9 = presentationSet1.Slides[s].Shapes.AppendShape(ShapeType.Rectangle, new RectangleF(920, 640, 50, 50));
-            pst9.TextFrame.Paragraphs[0].Alignment = TextAlignmentType.Left;
-            pst9.Fill.FillType = FillFormatType.None;
-            pst9.Line.FillType = FillFormatType.None;
+            IAutoShape pageNumberShape = presentationSet1.Slides[s].Shapes.AppendShape(ShapeType.Rectangle, new RectangleF(920, 640, 50, 50));
+            pageNumberShape.TextFrame.Paragraphs[0].Alignment = TextAlignmentType.Left;
+            pageNumberShape.Fill.FillType = FillFormatType.None;
+            pageNumberShape.Line.FillType = FillFormatType.None;
             // Page numbers are 1-based, while slide indexes are 0-based.
-            pst9.TextFrame.Text = (s+1).ToString();
-            pst9.Fill.SolidColor.Color = Color.Black;
-            pst9.TextFrame.TextRange.LatinFont = new TextFont("Arial");
-            pst9.TextFrame.TextRange.FontHeight = 16;
-            pst9.TextFrame.TextRange.Fill.FillType = FillFormatType.Solid;
-            pst9.TextFrame.TextRange.Fill.SolidColor.Color = Color.White;
+            pageNumberShape.TextFrame.Text = (s+1).ToString();
+            pageNumberShape.Fill.SolidColor.Color = Color.Black;
+            pageNumberShape.TextFrame.TextRange.LatinFont = new TextFont("Arial");
+            pageNumberShape.TextFrame.TextRange.FontHeight = 16;
+            pageNumberShape.TextFrame.TextRange.Fill.FillType = FillFormatType.Solid;
+            pageNumberShape.TextFrame.TextRange.Fill.SolidColor.Color = Color.White;
         }
 
         /// <summary>

@@ -22,8 +22,8 @@ namespace MintES
             // reporting hierarchy, so a whole group is listed. Category "A" matches the folio
             // holder's own client row (c). Only fixed text is pasted into the SQL. The appid
             // itself is always bound through @appid.
-            String ad = "fh.appid=@appid ";
-            if (appCategory == "A") ad = "c.appid=@appid ";
+            String appcond = "fh.appid=@appid ";
+            if (appCategory == "A") appcond = "c.appid=@appid ";
             // srNo is selected as an empty placeholder so that column 0 exists. This keeps the
             // DataTable columns in step with the eight headers and widths. The fill loop writes
             // the running serial number over it.
@@ -36,7 +36,7 @@ namespace MintES
             xStr += " Join folioDetails fd on f.folioid = fd.folioid";
             xStr += " JOIN schemes s ON s.schid = f.schid";
             // Only folios under bid 103139 with a positive unit balance are listed.
-            xStr += " WHERE f.bid = 103139 AND " + ad + " AND balanceUnits> 0 " ;
+            xStr += " WHERE f.bid = 103139 AND " + appcond + " AND balanceUnits> 0 " ;
             // Each page is a separate query with a fixed LIMIT and OFFSET. The four queries must
             // keep the same joins, filter and order, or rows can repeat or go missing between
             // slides. The folio id orders the folios of one applicant name the same way in each.
@@ -101,20 +101,20 @@ namespace MintES
             //Loop through the columns
 
 
-            for (int colCut = 0; colCut < dtTran.Columns.Count; colCut++)
+            for (int colCount = 0; colCount < dtTran.Columns.Count; colCount++)
             {
 
                 //Set the color of the cell
-                table[colCut, 0].TextFrame.Paragraphs[0].Alignment = TextAlignmentType.Center;
+                table[colCount, 0].TextFrame.Paragraphs[0].Alignment = TextAlignmentType.Center;
 
 
                 // The header cells get a solid green fill with white 12-point text.
-                table[colCut, 0].FillFormat.FillType = FillFormatType.Solid;
-                table[colCut, 0].FillFormat.SolidColor.Color = ColorTranslator.FromHtml("#70ad47");
+                table[colCount, 0].FillFormat.FillType = FillFormatType.Solid;
+                table[colCount, 0].FillFormat.SolidColor.Color = ColorTranslator.FromHtml("#70ad47");
 
-                table[colCut, 0].TextFrame.TextRange.Fill.FillType = FillFormatType.Solid;
-                table[colCut, 0].TextFrame.TextRange.Fill.SolidColor.Color = Color.White;
-                table[colCut, 0].TextFrame.TextRange.FontHeight =12;
+                table[colCount, 0].TextFrame.TextRange.Fill.FillType = FillFormatType.Solid;
+                table[colCount, 0].TextFrame.TextRange.Fill.SolidColor.Color = Color.White;
+                table[colCount, 0].TextFrame.TextRange.FontHeight =12;
             }
             //Loop through the rows
 
@@ -162,9 +162,9 @@ namespace MintES
 
             // This sets the header centring once more, after all the cell formatting above has
             // been done.
-            for (int colCut = 0; colCut < dtTran.Columns.Count; colCut++)
+            for (int colCount = 0; colCount < dtTran.Columns.Count; colCount++)
             {
-                table[colCut, 0].TextFrame.Paragraphs[0].Alignment = TextAlignmentType.Center;
+                table[colCount, 0].TextFrame.Paragraphs[0].Alignment = TextAlignmentType.Center;
             }
             // Row indices here start at 1 to skip the header. Column 0 is centred and the other
             // seven columns are left-aligned.
@@ -191,7 +191,7 @@ namespace MintES
             xStr += " JOIN clients fh ON rh.level98 = fh.uid AND fh.appid";
             xStr += " Join folioDetails fd on f.folioid = fd.folioid";
             xStr += " JOIN schemes s ON s.schid = f.schid";
-            xStr += " WHERE f.bid = 103139 AND " + ad + " AND balanceUnits> 0  ";
+            xStr += " WHERE f.bid = 103139 AND " + appcond + " AND balanceUnits> 0  ";
             xStr += "order by appname, f.folioid limit 25 OFFSET 25 ";
             // A fresh DataTable is used so that rows from the earlier page are not mixed into this
             // fill.
@@ -247,19 +247,19 @@ namespace MintES
                 //Loop through the columns
 
 
-                for (int colCut = 0; colCut < dtTran.Columns.Count; colCut++)
+                for (int colCount = 0; colCount < dtTran.Columns.Count; colCount++)
                 {
 
                     //Set the color of the cell
-                    table[colCut, 0].TextFrame.Paragraphs[0].Alignment = TextAlignmentType.Center;
+                    table[colCount, 0].TextFrame.Paragraphs[0].Alignment = TextAlignmentType.Center;
 
 
-                    table[colCut, 0].FillFormat.FillType = FillFormatType.Solid;
-                    table[colCut, 0].FillFormat.SolidColor.Color = ColorTranslator.FromHtml("#70ad47");
+                    table[colCount, 0].FillFormat.FillType = FillFormatType.Solid;
+                    table[colCount, 0].FillFormat.SolidColor.Color = ColorTranslator.FromHtml("#70ad47");
 
-                    table[colCut, 0].TextFrame.TextRange.Fill.FillType = FillFormatType.Solid;
-                    table[colCut, 0].TextFrame.TextRange.Fill.SolidColor.Color = Color.White;
-                    table[colCut, 0].TextFrame.TextRange.FontHeight = 12;
+                    table[colCount, 0].TextFrame.TextRange.Fill.FillType = FillFormatType.Solid;
+                    table[colCount, 0].TextFrame.TextRange.Fill.SolidColor.Color = Color.White;
+                    table[colCount, 0].TextFrame.TextRange.FontHeight = 12;
                 }
                 //Loop through the rows
 
@@ -298,9 +298,9 @@ namespace MintES
                     }
                 }
 
-                for (int colCut = 0; colCut < dtTran.Columns.Count; colCut++)
+                for (int colCount = 0; colCount < dtTran.Columns.Count; colCount++)
                 {
-                    table[colCut, 0].TextFrame.Paragraphs[0].Alignment = TextAlignmentType.Center;
+                    table[colCount, 0].TextFrame.Paragraphs[0].Alignment = TextAlignmentType.Center;
                 }
                 for (int rCount = 1; rCount < dtTran.Rows.Count + 1; rCount++)
                 {
@@ -327,7 +327,7 @@ namespace MintES
             xStr += " JOIN clients fh ON rh.level98 = fh.uid AND fh.appid";
             xStr += " Join folioDetails fd on f.folioid = fd.folioid";
             xStr += " JOIN schemes s ON s.schid = f.schid";
-            xStr += " WHERE f.bid = 103139 AND " + ad + " AND balanceUnits> 0 ";
+            xStr += " WHERE f.bid = 103139 AND " + appcond + " AND balanceUnits> 0 ";
             xStr += "order by appname, f.folioid limit 25 OFFSET 50 ";
             dtTran = new DataTable();
             cmd = new MySqlCommand(xStr, mintCon);
@@ -376,19 +376,19 @@ namespace MintES
                 //Loop through the columns
 
 
-                for (int colCut = 0; colCut < dtTran.Columns.Count; colCut++)
+                for (int colCount = 0; colCount < dtTran.Columns.Count; colCount++)
                 {
 
                     //Set the color of the cell
-                    table[colCut, 0].TextFrame.Paragraphs[0].Alignment = TextAlignmentType.Center;
+                    table[colCount, 0].TextFrame.Paragraphs[0].Alignment = TextAlignmentType.Center;
 
 
-                    table[colCut, 0].FillFormat.FillType = FillFormatType.Solid;
-                    table[colCut, 0].FillFormat.SolidColor.Color = ColorTranslator.FromHtml("#70ad47");
+                    table[colCount, 0].FillFormat.FillType = FillFormatType.Solid;
+                    table[colCount, 0].FillFormat.SolidColor.Color = ColorTranslator.FromHtml("#70ad47");
 
-                    table[colCut, 0].TextFrame.TextRange.Fill.FillType = FillFormatType.Solid;
-                    table[colCut, 0].TextFrame.TextRange.Fill.SolidColor.Color = Color.White;
-                    table[colCut, 0].TextFrame.TextRange.FontHeight = 12;
+                    table[colCount, 0].TextFrame.TextRange.Fill.FillType = FillFormatType.Solid;
+                    table[colCount, 0].TextFrame.TextRange.Fill.SolidColor.Color = Color.White;
+                    table[colCount, 0].TextFrame.TextRange.FontHeight = 12;
                 }
                 //Loop through the rows
 
@@ -426,9 +426,9 @@ namespace MintES
                     }
                 }
 
-                for (int colCut = 0; colCut < dtTran.Columns.Count; colCut++)
+                for (int colCount = 0; colCount < dtTran.Columns.Count; colCount++)
                 {
-                    table[colCut, 0].TextFrame.Paragraphs[0].Alignment = TextAlignmentType.Center;
+                    table[colCount, 0].TextFrame.Paragraphs[0].Alignment = TextAlignmentType.Center;
                 }
                 for (int rCount = 1; rCount < dtTran.Rows.Count + 1; rCount++)
                 {
@@ -453,7 +453,7 @@ namespace MintES
             xStr += " JOIN clients fh ON rh.level98 = fh.uid AND fh.appid";
             xStr += " Join folioDetails fd on f.folioid = fd.folioid";
             xStr += " JOIN schemes s ON s.schid = f.schid";
-            xStr += " WHERE f.bid = 103139 AND " + ad + " AND balanceUnits> 0 ";
+            xStr += " WHERE f.bid = 103139 AND " + appcond + " AND balanceUnits> 0 ";
             xStr += "order by appname, f.folioid limit 25 OFFSET 75 ";
             dtTran = new DataTable();
             cmd = new MySqlCommand(xStr, mintCon);
@@ -501,19 +501,19 @@ namespace MintES
                 //Loop through the columns
 
 
-                for (int colCut = 0; colCut < dtTran.Columns.Count; colCut++)
+                for (int colCount = 0; colCount < dtTran.Columns.Count; colCount++)
                 {
 
                     //Set the color of the cell
-                    table[colCut, 0].TextFrame.Paragraphs[0].Alignment = TextAlignmentType.Center;
+                    table[colCount, 0].TextFrame.Paragraphs[0].Alignment = TextAlignmentType.Center;
 
 
-                    table[colCut, 0].FillFormat.FillType = FillFormatType.Solid;
-                    table[colCut, 0].FillFormat.SolidColor.Color = ColorTranslator.FromHtml("#70ad47");
+                    table[colCount, 0].FillFormat.FillType = FillFormatType.Solid;
+                    table[colCount, 0].FillFormat.SolidColor.Color = ColorTranslator.FromHtml("#70ad47");
 
-                    table[colCut, 0].TextFrame.TextRange.Fill.FillType = FillFormatType.Solid;
-                    table[colCut, 0].TextFrame.TextRange.Fill.SolidColor.Color = Color.White;
-                    table[colCut, 0].TextFrame.TextRange.FontHeight = 12;
+                    table[colCount, 0].TextFrame.TextRange.Fill.FillType = FillFormatType.Solid;
+                    table[colCount, 0].TextFrame.TextRange.Fill.SolidColor.Color = Color.White;
+                    table[colCount, 0].TextFrame.TextRange.FontHeight = 12;
                 }
                 //Loop through the rows
 
@@ -551,9 +551,9 @@ namespace MintES
                     }
                 }
 
-                for (int colCut = 0; colCut < dtTran.Columns.Count; colCut++)
+                for (int colCount = 0; colCount < dtTran.Columns.Count; colCount++)
                 {
-                    table[colCut, 0].TextFrame.Paragraphs[0].Alignment = TextAlignmentType.Center;
+                    table[colCount, 0].TextFrame.Paragraphs[0].Alignment = TextAlignmentType.Center;
                 }
                 for (int rCount = 1; rCount < dtTran.Rows.Count + 1; rCount++)
                 {

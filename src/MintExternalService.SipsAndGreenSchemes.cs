@@ -34,18 +34,18 @@ namespace MintES
             try { DataadapterGetSip.Fill(dt); }
             finally { mintCon.Close(); }
 
-            double[] zerowidth = new double[2];
+            double[] widths = new double[2];
             // Two extra rows: the header row and the closing Grand Total row.
-            double[] zeroheight = new double[dt.Rows.Count + 2];
-            zerowidth[0] = 700;
-            zerowidth[1] = 200;
+            double[] heights = new double[dt.Rows.Count + 2];
+            widths[0] = 700;
+            widths[1] = 200;
             
-            for (int j = 0; j < zeroheight.Length; j++)
+            for (int j = 0; j < heights.Length; j++)
             {
-                zeroheight[j] = 10;
+                heights[j] = 10;
             }
 
-            Spire.Presentation.ITable table = presentationSet1.Slides[s].Shapes.AppendTable(50, 70, zerowidth, zeroheight);
+            Spire.Presentation.ITable table = presentationSet1.Slides[s].Shapes.AppendTable(50, 70, widths, heights);
             table[0, 0].TextFrame.Text = "Particulars";
             table[1, 0].TextFrame.Text = "Sum of Amount (₹)";
             
@@ -145,7 +145,7 @@ namespace MintES
             }
 
             // After the loop, i equals dt.Rows.Count + 1, which is the last row reserved in
-            // zeroheight.
+            // heights.
             table[0, i].TextFrame.Text = "Grand Total";
             table[1, i].TextFrame.Text = "₹ " + totalSum.ToString("##,##,###");
 
@@ -242,22 +242,22 @@ namespace MintES
 
             // The query returns six columns: srNo, name, PurchaseCost, marketvalue, cagr and
             // share. The widths below fill indexes 0 to 5.
-            double[] zerowidth = new double[dt.Columns.Count];
+            double[] widths = new double[dt.Columns.Count];
             // One extra row for the header and one for the footer total.
-            double[] zeroheight = new double[dt.Rows.Count + 2];
+            double[] heights = new double[dt.Rows.Count + 2];
 
-            zerowidth[0] = 80;
-            zerowidth[1] = 400;
-            zerowidth[2] = 120;
-            zerowidth[3] = 120;
-            zerowidth[4] = 80;
-            zerowidth[5] = 100;
-            for (int j1 = 0; j1 < zeroheight.Length; j1++)
+            widths[0] = 80;
+            widths[1] = 400;
+            widths[2] = 120;
+            widths[3] = 120;
+            widths[4] = 80;
+            widths[5] = 100;
+            for (int j1 = 0; j1 < heights.Length; j1++)
             {
-                zeroheight[j1] = 25;
+                heights[j1] = 25;
             }
 
-            Spire.Presentation.ITable table = presentationSet1.Slides[s].Shapes.AppendTable(50, 120, zerowidth, zeroheight);
+            Spire.Presentation.ITable table = presentationSet1.Slides[s].Shapes.AppendTable(50, 120, widths, heights);
             table[0, 0].TextFrame.Text = "SrNo";
             table[1, 0].TextFrame.Text = "Scheme";
             table[2, 0].TextFrame.Text = "Investment value (₹)";
