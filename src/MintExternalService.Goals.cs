@@ -9,7 +9,7 @@ namespace MintES
 {
     public partial class MintExternalService : IMintExternalService
     {
-        #region "Hierarchy Dynamic dashbaord"
+        #region Goals
         /// <summary>
         /// Builds one goals slide at index s, plus up to two continuation slides, for every goal
         /// found for xAppid. It shows at most eighteen goal cards, six per slide. The summary
@@ -20,8 +20,8 @@ namespace MintES
             // By default goals are matched on the appid of the level-98 hierarchy client. Category
             // "A" matches them on the goal owner's own appid instead. Either way the same single
             // @appid parameter is bound.
-            string r = "fh.appid=@appid ";
-            if (appCategory == "A") r = "c.appid=@appid ";
+            string appcond = "fh.appid=@appid ";
+            if (appCategory == "A") appcond = "c.appid=@appid ";
 
             // This query only collects goal ids; each goal's figures are fetched one at a time in
             // the loop below. The bid constant limits goals to clients of that one branch value.
@@ -30,7 +30,7 @@ namespace MintES
             " JOIN clients c On g.appid = c.appid " +
             " JOIN reportingHierarchies rh ON rh.level100 = c.uid " +
             "   JOIN clients fh ON rh.level98 = fh.uid AND fh.appid" +
-            " where c.bid = 103139 AND " + r + " /*and goalid=148*/";
+            " where c.bid = 103139 AND " + appcond + " /*and goalid=148*/";
 
             DataTable dtGoalId = new DataTable();
             MySqlCommand cmGoalId = new MySqlCommand(xStr, mintCon);
@@ -123,17 +123,17 @@ namespace MintES
                 double currentValue = Convert.ToDouble(Goal.Rows[0]["currentValue"]);
                 double currentSIP = Convert.ToDouble(Goal.Rows[0]["sipAmount"]);
                 double InflationRate = Convert.ToDouble(Goal.Rows[0]["InflationRate"]);
-                double ErtrnRate = Convert.ToDouble(Goal.Rows[0]["ExpectedReturn"]);
+                double expectedReturnRate = Convert.ToDouble(Goal.Rows[0]["ExpectedReturn"]);
                 // Years to the target, measured from yesterday and divided by 365, then rounded to
                 // four places. Example: a target 729 days after today is 730 days from yesterday,
                 // which gives 2.0000 years.
-                double requirementDate = Math.Round((Convert.ToDateTime(Goal.Rows[0]["requirementDate"]) - (DateTime.Today.AddDays(-1)).Date).TotalDays / 365, 4);
+                double yearsToGoal = Math.Round((Convert.ToDateTime(Goal.Rows[0]["requirementDate"]) - (DateTime.Today.AddDays(-1)).Date).TotalDays / 365, 4);
                 // The monthly SIP is projected by CalculateFVofSIP, using the same expected return
                 // and horizon as the lump sum.
-                double sipFutureValue = CalculateFVofSIP(currentSIP, ErtrnRate, requirementDate);
+                double sipFutureValue = CalculateFVofSIP(currentSIP, expectedReturnRate, yearsToGoal);
                 // Today's holdings grow once a year at the expected return. Example: 100000 at 10%
                 // for 2.0 years gives 100000 × 1.1² = 121000.
-                double existingInvestment = currentValue * Math.Pow((1 + ErtrnRate / 100), requirementDate);
+                double existingInvestment = currentValue * Math.Pow((1 + expectedReturnRate / 100), yearsToGoal);
 
                 // The projected corpus is SIP growth plus the growth of existing holdings.
                 // Inflation is read above but is not applied here.
