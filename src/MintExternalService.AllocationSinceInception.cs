@@ -415,9 +415,7 @@ namespace MintES
 
             return ds.Tables[0];
         }
-
+        #endregion
     }
-
-    #endregion
 
 }
